@@ -1,0 +1,6 @@
+/// <summary>
+/// Callback delegates with zero, one or two arguments and no return value.
+/// </summary>
+public delegate void Callback();
+public delegate void Callback<T>(T arg1);
+public delegate void Callback<T, U>(T arg1, U arg2);

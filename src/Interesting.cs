@@ -1,0 +1,9 @@
+/*
+ * Declares an empty class named Interesting with no members.
+ */
+using UnityEngine;
+
+public class Interesting
+{
+	
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class YetiMother : MonoBehaviour {
+
+public string[] childNames;
+public string[] attacks;
+
+}
