@@ -38,7 +38,7 @@ namespace BRIVIMEX.TextureTools.Workers
             cWeights.B = info.ThresholdAYUV[3];
             // An all-zero weight set would blacken every pixel, so it falls back to full alpha and
             // 127 per colour channel, that is plain averaging.
-            if (cWeights.Value == 0) cWeights.Value = 0xFF7F7FFF;
+            if (cWeights.Value == 0) cWeights.Value = 0xFF7F7F7F;
             workPixels = ColorConverter.ColorArrayToUIntARGBColorArray(target.GetPixels());
             workWidth = target.width;
             workHeight = target.height;

@@ -119,6 +119,8 @@ namespace BRIVIMEX.TextureTools.Workers
         public virtual void Begin(UIntARGBColor[] source, int sourceWidth, int sourceHeight,TextureInfo info)
         {
             tinfo = info;
+            if (tinfo.TargetWidth == -1) tinfo.TargetWidth = sourceWidth;
+            if (tinfo.TargetHeight == -1) tinfo.TargetHeight = sourceHeight;
             this.progress = 0.0f;
 
             values = new List<float>();
@@ -183,7 +185,7 @@ namespace BRIVIMEX.TextureTools.Workers
 				y1e = sh1;
 			}
 			
-			cy = y * ch - sourcePixelY;
+			cy = 0.5f - sourcePixelY;
 			y3 = y * tinfo.TargetWidth;
 			
 			x = tinfo.TargetWidth;
@@ -202,7 +204,7 @@ namespace BRIVIMEX.TextureTools.Workers
 					x1e = sw1;
 				}
 				
-				cx = x * cw - sourcePixelX;
+				cx = 0.5f - sourcePixelX;
 				
 				values.Clear();
 				i = 0;

@@ -100,7 +100,7 @@ namespace BRIVIMEX.TextureTools.Workers
                     ft0.XYZ = ft0.XYZ * fc1.XXX;
 
                     ft1 = workColors2[x + (y * output.width)];
-                    ft1.XYZ = ft1.XYZ * ft1.YYY;
+                    ft1.XYZ = ft1.XYZ * fc1.YYY;
 
                     // Swizzles the sampled colour to ZXY, which rotates the channels before the
                     // sample is added to the pixel.

@@ -66,7 +66,7 @@ namespace BRIVIMEX.TextureTools.Workers
                     ft0.Y = ft0.Y * fc1.X;
                     ft0.Y = ft0.Y + fc1.Y;
                     ft0.Z = ft0.Z * fc1.Z;
-                    ft0.Z = ft0.Z * fc1.W;
+                    ft0.Z = ft0.Z + fc1.W;
 
                     // A final multiply by a warm tint, 250/220/175 out of 255.
                     ft0 = ft0 * fc2.XYZ;
