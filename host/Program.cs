@@ -6,6 +6,7 @@ using UnityEngine;
 public static class Program {
 	public static void RegisterScenes() {
 		Player.RegisterScene("PhotoFilter", PhotoFilterScene.Build);
+		Player.RegisterScene("GamePlay", GamePlayScene.Build);
 	}
 
 	public static int Main(string[] args) {

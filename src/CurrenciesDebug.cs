@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using SharedLibrary.Currencies;
 
 /// <summary>
 /// On-screen overlay comparing server, unsynced local and total values for each currency.

@@ -32,7 +32,7 @@ public class InboxMessageListItem : MonoBehaviour
 		SetTitle(message.title);
 		SetText(message.text);
 		TryParseTransaction(out currency, out transaction);
-		if (message.type == BribetiaMessage.Type.VirtualGood)
+		if (message.type == BribetiaMessage.Type.Gift)
 		{
 			SetAsGift();
 		}

@@ -206,3 +206,85 @@ public static class CRSpline
 	    Gizmos.DrawLine(p, p + Velocity(pts, t));
 	}
 }
+
+/// <summary>
+/// Moves along the quadratic Bezier curve of three points (start, control, end) at constant speed:
+/// t, eased, is the share of the curve's length covered, so t = 0.5 without easing is its middle by length.
+/// </summary>
+public static class Spline
+{
+	// Straight pieces the curve's length is measured with.
+	private const int LengthSteps = 32;
+
+	public static Vector3 InterpConstantSpeed(Vector3[] pts, float t, EasingType easingType, bool easeIn, bool easeOut)
+	{
+		float u = GetCurveParameter(pts, Ease(Mathf.Clamp01(t), easingType, easeIn, easeOut));
+		return QuadBez.Interp(pts[0], pts[2], pts[1], u);
+	}
+
+	public static void GizmoDraw(Vector3[] pts, float t, EasingType easingType, bool easeIn, bool easeOut)
+	{
+		float u = GetCurveParameter(pts, Ease(Mathf.Clamp01(t), easingType, easeIn, easeOut));
+		QuadBez.GizmoDraw(pts[0], pts[2], pts[1], u);
+	}
+
+	/// <summary>
+	/// Without easeIn or easeOut t is kept; easeIn starts slow, easeOut ends slow, both do both.
+	/// </summary>
+	private static float Ease(float t, EasingType easingType, bool easeIn, bool easeOut)
+	{
+		if (easeIn && easeOut) {
+			return t < 0.5f ? EaseIn(2f * t, easingType) / 2f : 1f - EaseIn(2f - 2f * t, easingType) / 2f;
+		}
+		if (easeIn) {
+			return EaseIn(t, easingType);
+		}
+		if (easeOut) {
+			return 1f - EaseIn(1f - t, easingType);
+		}
+		return t;
+	}
+
+	private static float EaseIn(float t, EasingType easingType)
+	{
+		switch (easingType) {
+		case EasingType.Step:
+			return t < 1f ? 0f : 1f;
+		case EasingType.Sine:
+			return 1f - Mathf.Cos(t * 3.14159265f / 2f);
+		case EasingType.Quadratic:
+			return t * t;
+		case EasingType.Cubic:
+			return t * t * t;
+		case EasingType.Quartic:
+			return t * t * t * t;
+		case EasingType.Quintic:
+			return t * t * t * t * t;
+		default:
+			return t;
+		}
+	}
+
+	/// <summary>
+	/// The curve parameter at which the given share of the curve's length is covered.
+	/// </summary>
+	private static float GetCurveParameter(Vector3[] pts, float share)
+	{
+		float[] lengths = new float[LengthSteps + 1];
+		Vector3 previous = pts[0];
+		for (int i = 1; i <= LengthSteps; i++) {
+			Vector3 next = QuadBez.Interp(pts[0], pts[2], pts[1], (float)i / LengthSteps);
+			lengths[i] = lengths[i - 1] + (next - previous).magnitude;
+			previous = next;
+		}
+		float target = share * lengths[LengthSteps];
+		for (int i = 1; i <= LengthSteps; i++) {
+			if (target <= lengths[i]) {
+				float piece = lengths[i] - lengths[i - 1];
+				float within = piece > 0f ? (target - lengths[i - 1]) / piece : 0f;
+				return (i - 1 + within) / LengthSteps;
+			}
+		}
+		return 1f;
+	}
+}

@@ -14,16 +14,17 @@ namespace UnityEngine {
 			public Texture texture;
 		}
 
-		static List<Drawn> drawing = new List<Drawn>(), drawn = new List<Drawn>();
+		// What OnGUI drew in the last frame; BeginFrame starts it afresh.
+		static List<Drawn> drawn = new List<Drawn>();
 		static int frame, clickFrame = -1, typeFrame = -1;
 		static string click, typed;
 
-		static GUI() { Player.ResetHooks.Add(() => { drawing.Clear(); drawn.Clear(); clickFrame = typeFrame = -1; }); }
+		static GUI() { Player.ResetHooks.Add(() => { drawn.Clear(); clickFrame = typeFrame = -1; }); }
 
 		// ---- What OnGUI calls ----
 
 		public static void Label(Rect position, string text) {
-			drawing.Add(new Drawn { kind = "label", text = text, rect = position });
+			drawn.Add(new Drawn { kind = "label", text = text, rect = position });
 		}
 
 		public static string TextField(Rect position, string text) {
@@ -31,24 +32,23 @@ namespace UnityEngine {
 				text = typed;
 				typeFrame = -1;
 			}
-			drawing.Add(new Drawn { kind = "text field", text = text, rect = position });
+			drawn.Add(new Drawn { kind = "text field", text = text, rect = position });
 			return text;
 		}
 
 		public static bool Button(Rect position, string text) {
-			drawing.Add(new Drawn { kind = "button", text = text, rect = position });
+			drawn.Add(new Drawn { kind = "button", text = text, rect = position });
 			return clickFrame == frame && click == text;
 		}
 
 		public static void DrawTexture(Rect position, Texture image) {
-			drawing.Add(new Drawn { kind = "texture", texture = image, rect = position });
+			drawn.Add(new Drawn { kind = "texture", texture = image, rect = position });
 		}
 
 		// ---- The player's hooks ----
 
 		public static void BeginFrame() {
-			drawn = drawing;
-			drawing = new List<Drawn>();
+			drawn.Clear();
 			frame++;
 		}
 

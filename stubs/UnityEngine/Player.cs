@@ -163,7 +163,7 @@ namespace UnityEngine {
 		public static void Frame() {
 			mainThread = Thread.CurrentThread;
 			if (!clock.IsRunning) clock.Start();
-			double due = (frame + 1) * (double)FrameTime - clockOffset;
+			double due = (frame + 1) * (double)FrameTime + clockOffset;
 			double wait = due - clock.Elapsed.TotalSeconds;
 			if (wait > 0) Thread.Sleep(TimeSpan.FromSeconds(wait));
 			frame++;

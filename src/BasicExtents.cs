@@ -1,0 +1,5 @@
+/// <summary>
+/// Base of the classes that measure the space objects take.
+/// </summary>
+public class BasicExtents {
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Look of a floating combat text.
+/// </summary>
+public enum CombatTextType {
+	Normal,
+	Score
+}

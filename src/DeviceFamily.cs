@@ -1,0 +1,7 @@
+/// <summary>
+/// A DeviceType without its resolution tag.
+/// </summary>
+public enum DeviceFamily {
+	Phone,
+	Tablet
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// The scene the player is in.
+/// </summary>
+public enum GameScenes {
+	Menu,
+	Game
+}

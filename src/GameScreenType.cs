@@ -1,0 +1,23 @@
+/// <summary>
+/// The screens and modal screens the GameScreensManager shows; None is no screen.
+/// </summary>
+public enum GameScreenType {
+	None,
+	Main,
+	MenuMain,
+	MenuProfile,
+	MenuProfileBar,
+	MenuPurchaseCoins,
+	MenuPurchaseDiamonds,
+	MenuRefillEnergy,
+	MenuPowerups,
+	MenuSettings,
+	MenuLevelUp,
+	BoosterInfo,
+	Upgrade,
+	Tutorial,
+	InboxList,
+	ScoreLeaderboard,
+	LeaderboardResult,
+	GameOver
+}

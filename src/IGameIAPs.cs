@@ -1,0 +1,6 @@
+/// <summary>
+/// The products the game sells.
+/// </summary>
+public interface IGameIAPs {
+	IAP[] GetAvailableIAPs();
+}

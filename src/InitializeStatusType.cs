@@ -1,0 +1,10 @@
+/// <summary>
+/// Outcome of setting up the store.
+/// </summary>
+public enum InitializeStatusType {
+	Success,
+	Failed,
+	AlreadyInProgress,
+	AlreadyInitialized,
+	Unknown
+}

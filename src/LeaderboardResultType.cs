@@ -1,0 +1,9 @@
+/// <summary>
+/// Outcome of a leaderboard request.
+/// </summary>
+public enum LeaderboardResultType {
+	Success,
+	Error,
+	NotAuthenticated,
+	AlreadyLoading
+}
