@@ -26,6 +26,7 @@ namespace UnityEngine {
 		public static void Label(Rect position, string text) {
 			drawn.Add(new Drawn { kind = "label", text = text, rect = position });
 		}
+		public static void Label(Rect position, string text, GUIStyle style) { Label(position, text); }
 
 		public static string TextField(Rect position, string text) {
 			if (typeFrame == frame) {
