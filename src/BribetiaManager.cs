@@ -289,9 +289,10 @@ public class BribetiaManager : MonoBehaviour
 
         _accessToken = accessToken;
 
-        // The reconnect loop starts before the request, so retries happen even if this first
-        // attempt fails.
-        StartCoroutine(RetryLogin());
+        // The reconnect loop (only one at a time) starts before the request, so retries happen
+        // even if this first attempt fails.
+        StopCoroutine("RetryLogin");
+        StartCoroutine("RetryLogin");
 
         get("/auth",
             delegate(object o) {

@@ -104,9 +104,8 @@ public class BribetiaProfileObject : IHashable {
 				double currency = (double)ht[currencyKey];
 				currencies.Add(currencyKey, currency);
 		} else {
-			// A missing key writes the default back into the caller's table and does not add it to
-			// currencies, so after parsing, currencies holds only the keys that were present.
-			ht.Add(currencyKey, defaultValue);
+			// A missing key takes its default, so currencies always holds every currency.
+			currencies.Add(currencyKey, defaultValue);
 		}
 	}
 	

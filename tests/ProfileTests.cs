@@ -324,4 +324,41 @@ public class ProfileTests : IDisposable {
 			Messenger.RemoveListener("NotifyVersionOutdated", heard);
 		}
 	}
+
+	[Fact]
+	public void OfflineOneReconnectLoopRetriesEachInterval() {
+		StartGame();
+		BribetiaManager.Current.KeepTryingToConnectIfLoggedInInterval = 1;
+		SignIn();
+		int port = server.Port;
+		server.Stop();
+		// The server's place now drops every connection, so each /auth retry fails to connect (HttpClient
+		// tries a dropped request four times).
+		System.Net.Sockets.TcpListener dropper = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, port);
+		dropper.Start();
+		int attempts = 0;
+		System.Threading.Tasks.Task.Run(() => {
+			try {
+				while (true) { dropper.AcceptTcpClient().Close(); attempts++; }
+			} catch (System.Net.Sockets.SocketException) { }
+		});
+		try {
+			BribetiaManager.Current.GetProfile(p => { }, e => { });
+			Assert.True(WaitFor(() => !BribetiaManager.Current.IsConnected, 3));
+			int before = attempts;
+			WaitFor(() => false, 4.5f);
+			Assert.InRange(attempts - before, 4, 24);
+		} finally {
+			dropper.Stop();
+		}
+	}
+
+	[Fact]
+	public void AProfileWithoutSomeCurrenciesTakesTheirDefaults() {
+		Hashtable ht = (Hashtable)MiniJSON.jsonDecode("{\"name\":\"Ann\",\"facebook_id\":\"1\",\"currencies\":{\"coins\":5.0}}");
+		BribetiaProfileObject profile = BribetiaProfileObject.CreateFromHashtable(ht);
+		Assert.Equal(5d, profile.currencies["coins"]);
+		Assert.Equal(0d, profile.currencies["diamonds"]);
+		Assert.Equal(1d, profile.currencies["level"]);
+	}
 }
