@@ -1,12 +1,6 @@
 /// <summary>
-/// What the store says about a product; lastUpdate is the UTC ticks of the last update.
+/// What the store says about a product (the StoreKitData fields); lastUpdate is the UTC ticks of the last update.
 /// </summary>
-public class IAPServerData {
-	public string title = "...";
-	public string description = "...";
-	public string price = "...";
-	public string currencySymbol = "...";
-	public string currencyCode = "...";
-	public string formattedPrice = "...";
+public class IAPServerData : StoreKitData {
 	public long lastUpdate;
 }
