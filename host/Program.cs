@@ -5,6 +5,8 @@ using UnityEngine;
 
 public static class Program {
 	public static void RegisterScenes() {
+		Player.RegisterScene("GameBasics", GameBasicsScene.Build);
+		Player.RegisterScene("Menu", MenuScene.Build);
 		Player.RegisterScene("PhotoFilter", PhotoFilterScene.Build);
 		Player.RegisterScene("GamePlay", GamePlayScene.Build);
 	}

@@ -35,7 +35,7 @@ public class AndroidExitGameChecker : MonoBehaviour
 			if( GameBasicsManager.Current.ActiveGameScene == GameScenes.Menu )
 			{
 				// If we in the main screen, show alert box to quit
-				if( GameScreensManager.Current.GetActiveGameScreenType() == GameScreenType.Main || GameScreensManager.Current.GetActiveGameScreenType() == GameScreenType.None )
+				if( GameScreensManager.Current.GetActiveGameScreenType() == GameScreenType.MenuMain || GameScreensManager.Current.GetActiveGameScreenType() == GameScreenType.None )
 				{
 					// The button labels are passed as _yes and _no, and ExitAlertPressed compares
 					// the clicked text against _yes, so both must stay identical.

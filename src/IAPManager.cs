@@ -60,6 +60,7 @@ public class IAPManager : MonoBehaviour
         {
             if (!_initializing)
             {
+                _initializing = true;
                 _iaps = gameIAPs.GetAvailableIAPs();
 			
                 #region Platform specific initialization

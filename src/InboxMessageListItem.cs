@@ -237,7 +237,7 @@ public class InboxMessageListItem : MonoBehaviour
 						// under 100 coins gives zero steps.
 						num2 = (int)transaction / 100;
 						num3 = (float)num2 * 0.1f;
-						MenuManager.Current.profileBar.OverideProfileBar(AppManager.Current.cutiesPlayerProfile.GetTotalCoins(), AppManager.Current.cutiesPlayerProfile.GetTotalLevel(), num);
+						MenuManager.Current.profileBar.OverideProfileBar(AppManager.Current.cutiesPlayerProfile.GetTotalCoins(), AppManager.Current.cutiesPlayerProfile.GetTotalLevel(), AppManager.Current.cutiesPlayerProfile.GetTotalDiamonds());
 						if (AppManager.Current.cutiesPlayerProfile.TryToAddCoins((int)transaction))
 						{
 							MenuManager.Current.profileBar.OverrideAndIncrementCurrencyOverTime(Currencies.Currency.Coins, num, AppManager.Current.cutiesPlayerProfile.GetTotalCoins(), num2, giftTypeSprite.transform.position, 0.5f, num3);

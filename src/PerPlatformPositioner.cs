@@ -60,13 +60,13 @@ public class PerPlatformPositioner : MonoBehaviour
 			// Determine correct offset!
 			switch (type)
 			{
-				// Each listed screen type subtracts iPadOffset; any type not listed leaves the
+				// Each listed screen type subtracts its own offset; any type not listed leaves the
 				// position unchanged.
 				case VirtualScreenType.iPad: 				OffsetTransform (_transform, iPadOffset);  break;
-				case VirtualScreenType.iPhone5: 			OffsetTransform (_transform, iPadOffset);  break;
-				case VirtualScreenType.TV1080: 				OffsetTransform (_transform, iPadOffset);  break;
-				case VirtualScreenType.PC1080: 				OffsetTransform (_transform, iPadOffset);  break;
-				case VirtualScreenType.PC1280x800: 			OffsetTransform (_transform, iPadOffset);  break;
+				case VirtualScreenType.iPhone5: 			OffsetTransform (_transform, iPhoneOffset);  break;
+				case VirtualScreenType.TV1080: 				OffsetTransform (_transform, widescreenOffset);  break;
+				case VirtualScreenType.PC1080: 				OffsetTransform (_transform, widescreenMonitorOffset);  break;
+				case VirtualScreenType.PC1280x800: 			OffsetTransform (_transform, smallWidescreenMonitorOffset);  break;
 			}	
 		}
 		else

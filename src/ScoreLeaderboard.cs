@@ -74,8 +74,8 @@ public class ScoreLeaderboard : MonoBehaviour
     }
     
     /// <summary>
-    /// Runs on resume only; the list is refreshed from the server only while the leaderboard screen
-    /// is the active one.
+    /// Runs on resume only; the list is refreshed from the server only while the main menu, where the
+    /// leaderboard is, is the active screen.
     /// </summary>
     void OnApplicationPause(bool pause) {
         if (pause){
@@ -86,7 +86,7 @@ public class ScoreLeaderboard : MonoBehaviour
             return;
         }
         
-        if (GameScreensManager.Current.GetActiveGameScreenType() == GameScreenType.ScoreLeaderboard){
+        if (GameScreensManager.Current.GetActiveGameScreenType() == GameScreenType.MenuMain){
             UpdateScrollListDataAndRedraw(true, null);
         }
     }

@@ -28,7 +28,7 @@ public static class GameBasicsScene {
 		app.gameNameIdentifier = "blocks";
 		app.splashAndMenuBg = Add<PackedSprite>(null, "SplashAndMenuBg", 0f, 0f).transform;
 		app.splashElements = Add<PackedSprite>(app.splashAndMenuBg, "SplashElements", 0f, 0f).transform;
-		app.splashElements.renderer.sharedMaterial = new Material(Shader.Find("Unlit/Texture"));
+		app.splashElements.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Unlit/Texture"));
 		app.askForReview = app.gameObject.AddComponent<AskForReview>();
 		app.cutiesPlayerProfile = new CutiesPlayerProfile();
 
@@ -63,7 +63,7 @@ public static class GameBasicsScene {
 		Add<TutorialManager>(null, "TutorialManager", 0f, 0f).tutorialScreenPrefab = TutorialScreenPrefab(prefabs.transform);
 
 		SoundManager sound = Add<SoundManager>(null, "SoundManager", 0f, 0f);
-		sound.initialAudioSources = 8;
+		sound.initialAudioSources = 20;
 		SoundCategory category = new SoundCategory();
 		GameSounds[] names = (GameSounds[])Enum.GetValues(typeof(GameSounds));
 		category.sounds = new SoundFile[names.Length - 1];
@@ -183,8 +183,9 @@ public static class GameBasicsScene {
 	// with sound, it plays the menu's tap.
 	internal static UIActionBtn Button(Transform parent, string name, float x, float y, MonoBehaviour script, string method, bool sound) {
 		UIActionBtn button = Add<UIActionBtn>(parent, name, x, y);
-		button.gameObject.AddComponent<PackedSprite>();
-		button.gameObject.AddComponent<HighlightOnButtonClick>();
+		HighlightOnButtonClick highlight = button.gameObject.AddComponent<HighlightOnButtonClick>();
+		highlight.uiButton = button;
+		highlight.spriteToHighlight = button.gameObject.AddComponent<PackedSprite>();
 		if (sound) {
 			button.gameObject.AddComponent<PlaySoundOnButtonClick>().soundNameToPlayOnTap = GameSounds.MenuTap;
 		}

@@ -13,7 +13,7 @@ public static class MenuScene {
 		menu.loadingGameUIBlocker = GameBasicsScene.Add<PackedSprite>(root, "LoadingBlocker", 0f, 30f).transform;
 
 		GameObject leaderboardRow = LeaderboardRowPrefab(prefabs);
-		menu.mainScreen = BuildMainScreen(root, menu, leaderboardRow, prefabs);
+		menu.mainScreen = BuildMainScreen(root, menu, leaderboardRow);
 		menu.scoreLeaderboard = ((MainScreen)menu.mainScreen).scoreLeaderboard;
 		menu.profileBar = BuildProfileBar(root, menu, prefabs);
 
@@ -104,7 +104,7 @@ public static class MenuScene {
 		return row.AddComponent<T>();
 	}
 
-	static MainScreen BuildMainScreen(Transform root, MenuManager menu, GameObject leaderboardRow, Transform prefabs) {
+	static MainScreen BuildMainScreen(Transform root, MenuManager menu, GameObject leaderboardRow) {
 		MainScreen main = Screen<MainScreen>(root, "MainScreen", GameScreenType.MenuMain, "");
 		Transform t = main.transform;
 
@@ -149,20 +149,9 @@ public static class MenuScene {
 	}
 
 	static ProfileBar BuildProfileBar(Transform root, MenuManager menu, Transform prefabs) {
-		ProfileBar bar = GameBasicsScene.Add<ProfileBar>(root, "ProfileBar", 0f, 7f);
-		bar.gameScreenType = GameScreenType.MenuProfileBar;
-		Transform t = bar.transform;
-		bar.levelText = GameBasicsScene.Label(t, "LevelText", -2.7f, -0.4f, "");
-		bar.levelProgressText = GameBasicsScene.PulsingLabel(t, "LevelProgressText", -2.7f, -0.85f);
-		bar.levelBar = GameBasicsScene.Add<PowerBar>(t, "LevelBar", -2.2f, -0.85f);
-		bar.levelBar.barSprite = GameBasicsScene.Sprite(bar.levelBar.transform, "LevelBarFill", 0f, 0f);
-		bar.coinsText = GameBasicsScene.PulsingLabel(t, "CoinsText", -1.1f, -0.4f);
-		GameBasicsScene.Button(t, "CoinsButton", -1.1f, -0.85f, menu, "GoToPurchaseCoinsScreen", true);
-		bar.diamondsText = GameBasicsScene.PulsingLabel(t, "DiamondsText", 0.5f, -0.4f);
-		GameBasicsScene.Button(t, "DiamondsButton", 0.5f, -0.85f, menu, "GoToPurchaseDiamondsScreen", true);
-
+		Transform t = GameBasicsScene.Child(root, "ProfileBar", 0f, 7f).transform;
+		// The energy slots come before the bar's script: their Start empties them, the bar's fills them.
 		EnergyBar energy = GameBasicsScene.Add<EnergyBar>(t, "EnergyBar", 2.2f, -0.4f);
-		bar.energyBar = energy;
 		energy.energySlots = new EnergySlot[5];
 		for (int i = 0; i < energy.energySlots.Length; i++) {
 			energy.energySlots[i] = GameBasicsScene.Add<EnergySlot>(energy.transform, "EnergySlot" + (i + 1), -0.8f + 0.4f * i, 0f);
@@ -176,6 +165,17 @@ public static class MenuScene {
 		energy.energyCurveAnimation = Curve(energy.transform, "EnergyCurve", prefabs, "energy");
 		GameBasicsScene.Button(t, "EnergyButton", 2.2f, -0.85f, menu, "GoToRefillEnergyScreenVoluntarily", true);
 
+		ProfileBar bar = t.gameObject.AddComponent<ProfileBar>();
+		bar.gameScreenType = GameScreenType.MenuProfileBar;
+		bar.energyBar = energy;
+		bar.levelText = GameBasicsScene.Label(t, "LevelText", -2.7f, -0.4f, "");
+		bar.levelProgressText = GameBasicsScene.PulsingLabel(t, "LevelProgressText", -2.7f, -0.85f);
+		bar.levelBar = GameBasicsScene.Add<PowerBar>(t, "LevelBar", -2.2f, -0.85f);
+		bar.levelBar.barSprite = GameBasicsScene.Sprite(bar.levelBar.transform, "LevelBarFill", 0f, 0f);
+		bar.coinsText = GameBasicsScene.PulsingLabel(t, "CoinsText", -1.1f, -0.4f);
+		GameBasicsScene.Button(t, "CoinsButton", -1.1f, -0.85f, menu, "GoToPurchaseCoinsScreen", true);
+		bar.diamondsText = GameBasicsScene.PulsingLabel(t, "DiamondsText", 0.5f, -0.4f);
+		GameBasicsScene.Button(t, "DiamondsButton", 0.5f, -0.85f, menu, "GoToPurchaseDiamondsScreen", true);
 		bar.xpCurveAnimation = Curve(t, "XpCurve", prefabs, "xp");
 		bar.coinsCurveAnimation = Curve(t, "CoinsCurve", prefabs, "coins");
 		bar.diamondsCurveAnimation = Curve(t, "DiamondsCurve", prefabs, "diamonds");

@@ -25,9 +25,23 @@ static class UIHooks {
 			string text = b is SpriteText ? ((SpriteText)b).Text : b is SysFontText ? ((SysFontText)b).Text : null;
 			Vector3 s;
 			if (text != null && text.Length > 0 && Visible(b, out s)) yield return At("text \"" + text.Replace("\n", "\\n") + "\"", s);
-			UIButton button = b as UIButton;
-			if (button != null && Visible(b, out s)) yield return At("button " + button.name, s) + (button.controlIsEnabled ? "" : " (disabled)");
 		}
+		// Buttons that share a name (rows made from one prefab) are told apart as NAME#2, NAME#3, ... from the top.
+		foreach (var same in VisibleButtons().GroupBy(x => x.button.name)) {
+			int n = 0;
+			foreach (var x in same) {
+				yield return At("button " + x.button.name + (n++ == 0 ? "" : "#" + n), x.screen) + (x.button.controlIsEnabled ? "" : " (disabled)");
+			}
+		}
+	}
+
+	static List<(UIButton button, Vector3 screen)> VisibleButtons() {
+		var list = new List<(UIButton, Vector3)>();
+		foreach (UIButton b in Object.FindObjectsOfType<UIButton>()) {
+			Vector3 s;
+			if (Visible(b, out s)) list.Add((b, s));
+		}
+		return list.OrderByDescending(x => Math.Round(x.Item2.y)).ThenBy(x => x.Item2.x).ToList();
 	}
 
 	static string At(string what, Vector3 s) {
@@ -42,14 +56,17 @@ static class UIHooks {
 		if ((b is SpriteText && ((SpriteText)b).IsHidden()) || (b is UIButton && ((UIButton)b).IsHidden())) return false;
 		Renderer r = b.gameObject.GetComponent<Renderer>();
 		if (r != null && !r.enabled) return false;
+		Vector3 scale = b.transform.lossyScale;
+		if (Math.Abs(scale.x) < 1e-3f || Math.Abs(scale.y) < 1e-3f) return false;
 		screen = cam.WorldToScreenPoint(b.transform.position);
 		return cam.IsOnScreen(screen);
 	}
 
 	static bool Tap(string name) {
-		Vector3 s;
-		UIButton button = Object.FindObjectsOfType<UIButton>().FirstOrDefault(x => x.name == name && x.controlIsEnabled && Visible(x, out s));
-		if (button == null) return false;
+		int hash = name.LastIndexOf('#'), n = 1;
+		if (hash > 0 && int.TryParse(name.Substring(hash + 1), out n)) name = name.Substring(0, hash); else n = 1;
+		UIButton button = VisibleButtons().Where(x => x.button.name == name).Select(x => x.button).Skip(n - 1).FirstOrDefault();
+		if (button == null || !button.controlIsEnabled) return false;
 		button.Tap();
 		return true;
 	}

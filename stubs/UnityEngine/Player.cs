@@ -169,14 +169,14 @@ namespace UnityEngine {
 			frame++;
 			Time.Advance(FrameTime);
 			Input.BeginFrame();
-			Action a;
-			while (posted.TryDequeue(out a)) {
-				try { a(); } catch (Exception e) { ReportException(e); }
-			}
 			foreach (MonoBehaviour b in Live()) {
 				if (b.started || b.destroyed) continue;
 				b.started = true;
 				Messages.Call(b, "Start", null, false);
+			}
+			Action a;
+			while (posted.TryDequeue(out a)) {
+				try { a(); } catch (Exception e) { ReportException(e); }
 			}
 			foreach (MonoBehaviour b in Live()) if (!b.destroyed && b.started) Messages.Call(b, "Update", null, false);
 			Coroutines.Resume(false);
