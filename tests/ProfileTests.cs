@@ -1,100 +1,33 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
-// The player's profile, its transactions and the server client, joined as the game's start joins them
-// (AppManager.Start), against the game-server stand-in started in-process.
+// The player's profile, its transactions and the server client, joined as the host's start joins them
+// (the GameBasics scene), against the game-server stand-in started in-process.
 public class ProfileTests : IDisposable {
-	readonly BribetiaServer server = new BribetiaServer();
-	readonly string dataDir = Path.Combine(Path.GetTempPath(), "profiletests-" + Guid.NewGuid().ToString("N"));
-	readonly string oldDataDir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
+	GameWorld world = new GameWorld();
 
-	public ProfileTests() {
-		Player.Reset();
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
-	}
+	BribetiaServer server { get { return world.Server; } }
 
 	public void Dispose() {
-		// What the game's code threw in this world, as the engine's console would show it.
-		List<Exception> errors = Player.Errors.ToList();
-		Player.Reset();
 		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-		server.Dispose();
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", oldDataDir);
-		try { Directory.Delete(dataDir, true); } catch (IOException) { }
-		Assert.Empty(errors);
+		world.Dispose();
 	}
 
 	static CutiesPlayerProfile Profile { get { return AppManager.Current.cutiesPlayerProfile; } }
 
-	// Runs frames until the condition holds or the real time (the server's and the energy clock's)
-	// runs out.
-	static bool WaitFor(Func<bool> condition, float seconds) {
-		Stopwatch clock = Stopwatch.StartNew();
-		while (!Player.WaitUntil(condition, 0.1f)) {
-			if (clock.Elapsed.TotalSeconds > seconds) {
-				return false;
-			}
-		}
-		return true;
+	bool WaitFor(Func<bool> condition, float seconds) {
+		return world.WaitFor(condition, seconds);
 	}
 
-	// ---- The start, as the game's first scene would build it ----
-
+	// The start, as the host loads the game.
 	void StartGame() {
-		if (server.Port == 0) server.Start(0);
-		Player.RegisterScene("ProfileTestBasics", BuildBasics);
-		Player.LoadScene("ProfileTestBasics");
-		Player.RunFrames(2);
+		world.Start();
 		Assert.NotNull(PlayerProfileManager.Current.playerProfiles.FirstOrDefault());
-	}
-
-	void BuildBasics() {
-		GameObject go = new GameObject("GameBasics");
-		AppManager app = go.AddComponent<AppManager>();
-		app.gameNameIdentifier = "profiletest";
-		app.askForReview = go.AddComponent<AskForReview>();
-		GameSettingsManager settings = go.AddComponent<GameSettingsManager>();
-		settings.defaultSettings = DefaultSettings();
-		settings.loadSettingsFromBribetia = true;
-		go.AddComponent<BribetiaHTTP>();
-		BribetiaManager bribetia = go.AddComponent<BribetiaManager>();
-		bribetia.fbAppId = "profiletest";
-		typeof(BribetiaManager).GetField("_host", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(bribetia, server.BaseUrl);
-		go.AddComponent<FacebookAuthenticationManager>();
-		HummingbirdTracker tracker = go.AddComponent<HummingbirdTracker>();
-		tracker.host = "127.0.0.1:" + server.Port;
-		tracker.useHttps = false;
-		go.AddComponent<LocalNotificationsManager>();
-		go.AddComponent<PlayerProfileManager>();
-		go.AddComponent<TransactionManager>();
-		go.AddComponent<EnergyManager>();
-		go.AddComponent<IAPManager>();
-		go.AddComponent<AndroidIAPPlatformManagerConfig>();
-		go.AddComponent<YetiMother>();
-	}
-
-	// The settings the game ships (src/Data/GameSettings.json), in the shape the inspector holds them.
-	static GameSettings DefaultSettings() {
-		Hashtable json = (Hashtable)MiniJSON.jsonDecode(File.ReadAllText(BribetiaServer.FindDefaultConfig()));
-		GameSettings s = new GameSettings();
-		s.Deserialize(json);
-		foreach (IAPConfig c in s.iapConfigs) {
-			c.defaultPayloadType = c.payload["type"].ToString();
-			c.defaultPayloadAmount = c.payload["amount"].ToString();
-		}
-		foreach (InGameCoinItem i in s.inGameCoinItems) {
-			i.defaultPayloadAmount = i.payload["amount"].ToString();
-		}
-		s.levelUpBonusesDefaultJson = MiniJSON.jsonEncode(json["levelUpBonuses"]);
-		return s;
 	}
 
 	void SignIn() {
@@ -154,8 +87,7 @@ public class ProfileTests : IDisposable {
 		Assert.Equal(1 + 105.0 / 400, level, 3);
 		Assert.Equal(600.0, (double)server.Me(ServerTokenOfThisInstall())["currencies"]["coins"]);
 
-		Player.Reset();
-		StartGame();
+		world.Restart();
 		Assert.Equal((coins, 1000), (Profile.GetTotalCoins(), Profile.AllTimeHighScore));
 		Assert.Equal(level, Profile.GetTotalLevel(), 6);
 		// The cached token logs in again on its own.
@@ -188,9 +120,7 @@ public class ProfileTests : IDisposable {
 
 	[Fact]
 	public void EnergyIsUsedGeneratedUpToTheMaximumAndBought() {
-		JObject config = JObject.Parse(File.ReadAllText(BribetiaServer.FindDefaultConfig()));
-		config["energyRegenTimeInSeconds"] = 1;
-		server.ConfigJson = config.ToString();
+		world.Config(c => c["energyRegenTimeInSeconds"] = 1);
 		StartGame();
 		Assert.True(WaitFor(() => GameSettingsManager.Current.GetActiveGameSettings().energyRegenTimeInSeconds == 1f, 3));
 		Assert.Equal(5, Profile.GetTotalEnergy());
@@ -306,7 +236,8 @@ public class ProfileTests : IDisposable {
 
 	[Fact]
 	public void AnOldVersionGetsTheUpgradeMessage() {
-		server.Start(0, null, "9.0.0");
+		world.Dispose();
+		world = new GameWorld("9.0.0");
 		int outdated = 0;
 		Callback heard = () => outdated++;
 		Messenger.AddListener("NotifyVersionOutdated", heard);
