@@ -408,7 +408,7 @@ public partial class ColorBlock : MonoBehaviour
         if (ColorBlockUtility.IsPowerupBlock(this.blockType))
         {
             // Power-ups get a centred, opaque grey glow instead of the offset drop shadow.
-            this.glowSprite.transform.position = new Vector3(0f, 0f, 0.002f);
+            this.glowSprite.transform.localPosition = new Vector3(0f, 0f, 0.002f);
             this.glowSprite.Color = new Color(0.5f, 0.5f, 0.5f, 1f);
             if (this.blockType == BlockType.BombCircle)
             {
@@ -460,7 +460,7 @@ public partial class ColorBlock : MonoBehaviour
         {
             this.multiplierText.Hide(true);
             // Regular blocks get a slightly offset drop shadow at quarter alpha.
-            this.glowSprite.transform.position = new Vector3(0.02f, -0.03f, 0.002f);
+            this.glowSprite.transform.localPosition = new Vector3(0.02f, -0.03f, 0.002f);
             this.glowSprite.Color = new Color(0.5f, 0.5f, 0.5f, 0.25f);
             this.glowSprite.Hide(false);
             this.glowSprite.PlayAnim("DropShadow");

@@ -63,11 +63,11 @@ public class CombatTextManager : MonoBehaviour
 			finalPosition.x = rightXBound;
 		}
 
-		// Only Normal is shown; any other type leaves the text instantiated but never displayed or
-		// timed out.
+		// Normal and Score texts show alike.
 		switch(combatTextType)
 		{
 		case CombatTextType.Normal:
+		case CombatTextType.Score:
 			combatText.ShowText(combatTextMessage, finalPosition, 0f, 1.25f, textColor);
 			break;
 		}

@@ -437,12 +437,12 @@ public class GameManager : MonoBehaviour
 				if(firstPos[1] == secondPos[1] - 1)
 				{
 					thirdPos[0] = secondPos[0] - 1;
-					thirdPos[1] = secondPos[0];
+					thirdPos[1] = secondPos[1];
 				}
 				else
 				{
 					thirdPos[0] = secondPos[0];
-					thirdPos[1] = secondPos[0] - 1;
+					thirdPos[1] = secondPos[1] - 1;
 				}
 			}
 			else if(secondPos[0] == (blocksGrid.Rows - 1))
@@ -450,12 +450,12 @@ public class GameManager : MonoBehaviour
 				if(firstPos[1] == secondPos[1] + 1)
 				{
 					thirdPos[0] = secondPos[0] - 1;
-					thirdPos[1] = secondPos[0];
+					thirdPos[1] = secondPos[1];
 				}
 				else
 				{
 					thirdPos[0] = secondPos[0];
-					thirdPos[1] = secondPos[0] + 1;
+					thirdPos[1] = secondPos[1] + 1;
 				}
 			}
 			else if(secondPos[1] == (blocksGrid.Columns - 1))
@@ -463,12 +463,12 @@ public class GameManager : MonoBehaviour
 				if(firstPos[1] == secondPos[1] - 1)
 				{
 					thirdPos[0] = secondPos[0] + 1;
-					thirdPos[1] = secondPos[0];
+					thirdPos[1] = secondPos[1];
 				}
 				else
 				{
 					thirdPos[0] = secondPos[0];
-					thirdPos[1] = secondPos[0] - 1;
+					thirdPos[1] = secondPos[1] - 1;
 				}
 			}
 			else
@@ -1575,13 +1575,13 @@ public class GameManager : MonoBehaviour
         string debugString = string.Empty;
 
         // Normal values.
-        if (currentMatchStatsHashtable["TimePlayed"] != null)
+        if (currentMatchStatsHashtable["timePlayed"] != null)
         {
-            debugString += "TimePlayed: " + currentMatchStatsHashtable["TimePlayed"] + "\n";
+            debugString += "TimePlayed: " + currentMatchStatsHashtable["timePlayed"] + "\n";
         }
-        if (currentMatchStatsHashtable["FinalScore"] != null)
+        if (currentMatchStatsHashtable["finalScore"] != null)
         {
-            debugString += "FinalScore: " + currentMatchStatsHashtable["FinalScore"] + "\n";
+            debugString += "FinalScore: " + currentMatchStatsHashtable["finalScore"] + "\n";
         }
         if (currentMatchStatsHashtable["highestMultiplier"] != null)
         {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -22,7 +23,7 @@ public sealed class GameWorld : IDisposable {
 
 	// minVersion: the server answers older game versions "VersionOutdated".
 	public GameWorld(string minVersion = null) {
-		Player.Reset();
+		Reset();
 		Server.Start(0, null, minVersion);
 		Environment.SetEnvironmentVariable("BRIBETIA_HOST", Server.BaseUrl);
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
@@ -58,12 +59,26 @@ public sealed class GameWorld : IDisposable {
 	public void Start() {
 		Load();
 		Assert.True(WaitFor(() => (Sees("button PlayButton") && Sees("button CoinsButton")) || Sees("button UpgradeButton"), 10), "the menu did not show");
+		// The settings the server serves (a cell other than the shipped defaults'), unless it refuses this version.
+		Assert.True(WaitFor(() => GameSettingsManager.Current.GetActiveGameSettings().settingsCellKey != "DEFAULT" || Sees("button UpgradeButton"), 5), "no settings from the server");
 	}
 
 	// Ends the app (everything unloaded, the preferences saved) and starts it again on this device.
 	public void Restart() {
-		Player.Reset();
+		Reset();
 		Start();
+	}
+
+	// As a new process: the world unloaded, and the picture fetchers' static state, which a download
+	// dropped by the reset would leave busy, back at its start.
+	static void Reset() {
+		Player.Reset();
+		foreach (Type type in new[] { typeof(ScoreLeaderboard), typeof(InboxScreen) }) {
+			foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic)) {
+				if (f.FieldType == typeof(bool)) f.SetValue(null, false);
+				else f.FieldType.GetMethod("Clear")?.Invoke(f.GetValue(null), null);
+			}
+		}
 	}
 
 	// A typed command of the player; returns what it printed.

@@ -261,17 +261,22 @@ public class ProfileTests : IDisposable {
 		StartGame();
 		BribetiaManager.Current.KeepTryingToConnectIfLoggedInInterval = 1;
 		SignIn();
-		int port = server.Port;
-		server.Stop();
 		// The server's place now drops every connection, so each /auth retry fails to connect (HttpClient
-		// tries a dropped request four times).
-		System.Net.Sockets.TcpListener dropper = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, port);
+		// tries a dropped request four times); the /auth attempts are counted.
+		System.Net.Sockets.TcpListener dropper = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
 		dropper.Start();
+		typeof(BribetiaManager).GetField("_host", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+			.SetValue(BribetiaManager.Current, "http://127.0.0.1:" + ((System.Net.IPEndPoint)dropper.LocalEndpoint).Port);
 		int attempts = 0;
 		System.Threading.Tasks.Task.Run(() => {
 			try {
-				while (true) { dropper.AcceptTcpClient().Close(); attempts++; }
-			} catch (System.Net.Sockets.SocketException) { }
+				while (true) {
+					using (System.Net.Sockets.TcpClient client = dropper.AcceptTcpClient()) {
+						byte[] start = new byte[9];
+						if (client.GetStream().Read(start, 0, 9) == 9 && System.Text.Encoding.ASCII.GetString(start) == "GET /auth") attempts++;
+					}
+				}
+			} catch (Exception) { }
 		});
 		try {
 			BribetiaManager.Current.GetProfile(p => { }, e => { });

@@ -97,6 +97,9 @@ public static class GameBasicsScene {
 		Add<LeaderboardManager>(null, "LeaderboardManager", 0f, 0f);
 		Add<LocalScoreManager>(null, "LocalScoreManager", 0f, 0f);
 		Add<AndroidExitGameChecker>(null, "AndroidExitGameChecker", 0f, 0f);
+		// A development build's overlays: the frame rate on a label at the bottom right, the currencies drawn by OnGUI.
+		Label(null, "FPSCounter", 2.6f, -4.75f, "").gameObject.AddComponent<FPSCounter>();
+		Add<CurrenciesDebug>(null, "CurrenciesDebug", 0f, 0f);
 		Add<GameBasicsManager>(null, "GameBasicsManager", 0f, 0f).startScene = "Menu";
 	}
 

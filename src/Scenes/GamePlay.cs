@@ -1,200 +1,161 @@
 using UnityEngine;
 
-// The GamePlay scene: an active object tagged DisabledGameSceneRef pointing at the game's root, which
-// is loaded inactive and started by GameBasicsManager.StartGameSession; the prefabs the game clones
-// are kept under an inactive object of their own.
+// The GamePlay scene, loaded next to GameBasics when a round starts: an active object tagged
+// DisabledGameSceneRef pointing at the game's root, which is loaded inactive and started by
+// GameBasicsManager.StartGameSession; the prefabs the round clones are kept apart, inactive.
 public static class GamePlayScene {
-	static readonly string[] BlockColors = { "Red", "Yellow", "Green", "Blue", "Purple" };
+	static readonly string[] blockColors = { "Red", "Yellow", "Green", "Blue", "Purple" };
+	static readonly string[] blockLooks = { "", "Happy", "Blinking", "Bomb", "Cross", "Clock", "MultiplierPowerup" };
 
 	public static void Build() {
-		GameObject prefabs = new GameObject("GamePlayPrefabs");
-		prefabs.SetActive(false);
-		GameObject colorBlockPrefab = ColorBlockPrefab(prefabs.transform);
-		GameObject combatTextPrefab = Child(prefabs.transform, "CombatText", Vector3.zero);
-		combatTextPrefab.AddComponent<SpriteText>();
-		combatTextPrefab.AddComponent<CombatText>();
-		GameObject pulseRingPrefab = EffectPrefab<BombPulseRing>(prefabs.transform, "BombPulseRing");
-		GameObject beamPrefab = EffectPrefab<CrossBombEnergyBeam>(prefabs.transform, "CrossBombEnergyBeam");
-		GameObject wildguyPrefab = EffectPrefab<WildguyEffect>(prefabs.transform, "WildguyEffect");
+		Transform prefabs = GameBasicsScene.Container("GamePlayPrefabs").transform;
+		GameObject colorBlockPrefab = ColorBlockPrefab(prefabs);
+		CombatText combatTextPrefab = GameBasicsScene.Add<CombatText>(prefabs, "CombatText", 0f, 0f);
+		combatTextPrefab.gameObject.AddComponent<SpriteText>();
+		GameObject pulseRingPrefab = EffectPrefab<BombPulseRing>(prefabs, "BombPulseRing");
+		GameObject beamPrefab = EffectPrefab<CrossBombEnergyBeam>(prefabs, "CrossBombEnergyBeam");
+		GameObject wildguyPrefab = EffectPrefab<WildguyEffect>(prefabs, "WildguyEffect");
 
-		GameObject game = new GameObject("GameScene");
-		game.SetActive(false);
+		GameObject game = GameBasicsScene.Container("GameScene");
 		GameObject sceneRef = new GameObject("DisabledGameSceneRef");
 		sceneRef.tag = "DisabledGameSceneRef";
 		sceneRef.AddComponent<DisabledGameSceneRef>().gameScene = game;
-		Transform hidePosition = Child(sceneRef.transform, "GameHidePosition", new Vector3(20f, 0f, 0f)).transform;
 
+		// The board (HUD, grid, pause modal) moves between the middle and the hide marker.
 		GameManager manager = game.AddComponent<GameManager>();
-		Transform board = Child(game.transform, "Board", Vector3.zero).transform;
+		Transform board = GameBasicsScene.Child(game.transform, "Board", 0f, 0f).transform;
 		manager.gameSceneParentObject = board;
-		manager.gameSceneParentHidePosition = hidePosition;
-		manager.gameBg = Sprite(board, "Background", new Vector3(0f, 0f, 5f), "GameBackground");
+		manager.gameSceneParentHidePosition = GameBasicsScene.Child(sceneRef.transform, "GameHidePosition", 20f, 0f).transform;
+		manager.gameBg = GameBasicsScene.Sprite(board, "GameBackground", 0f, 0f);
 
-		// The HUD along the top: labels, the three bars and the pause button.
-		GameObject topBar = Child(board, "TopBar", new Vector3(0f, 4.2f, -1f));
-		manager.topMenuBar = topBar;
-		manager.scoreLabel = Label(topBar.transform, "ScoreLabel", new Vector3(0f, 0.3f, 0f), "");
-		manager.timeRemainingLabel = Label(topBar.transform, "TimeLabel", new Vector3(-2.2f, 0.3f, 0f), "");
-		manager.globalScoreMultiplierLabel = Label(topBar.transform, "MultiplierLabel", new Vector3(2.2f, 0.3f, 0f), "");
-		manager.timeLeftBar = Bar(topBar.transform, "TimeBar", new Vector3(-1.5f, -0.3f, 0f));
-		manager.powerBarClock = Bar(topBar.transform, "ClockBar", new Vector3(-1.5f, -0.6f, 0f));
-		manager.multiplier2XClock = Bar(topBar.transform, "MultiplierBar", new Vector3(0.5f, -0.6f, 0f));
-		Button<UIButton>(topBar.transform, "Pause", new Vector3(2.8f, -0.3f, 0f), manager, "PauseGame");
+		Transform topBar = GameBasicsScene.Child(board, "TopBar", 0f, 4.2f).transform;
+		manager.topMenuBar = topBar.gameObject;
+		manager.timeRemainingLabel = GameBasicsScene.Label(topBar, "TimeLabel", -2.2f, 0.3f, "");
+		manager.scoreLabel = GameBasicsScene.Label(topBar, "ScoreLabel", 0f, 0.3f, "");
+		manager.globalScoreMultiplierLabel = GameBasicsScene.Label(topBar, "MultiplierLabel", 2.2f, 0.3f, "");
+		manager.timeLeftBar = Bar(topBar, "TimeBar", -1f, -0.2f);
+		manager.powerBarClock = Bar(topBar, "ClockBar", -2.2f, -0.6f);
+		manager.multiplier2XClock = Bar(topBar, "MultiplierBar", 0.2f, -0.6f);
+		GameBasicsScene.Button(topBar, "PauseButton", 2.8f, -0.4f, manager, "PauseGame", true);
 
-		// The grid: 6 columns of 0.557 and 7 rows of 0.56 from its top left block, centred on screen.
-		BlocksGrid grid = Child(board, "BlocksGrid", new Vector3(-2.5f * BlocksGrid.BLOCK_WIDTH, 3f * BlocksGrid.BLOCK_HEIGHT - 0.2f, 0f)).AddComponent<BlocksGrid>();
+		// Six columns and seven rows from the top left block, centred under the HUD.
+		BlocksGrid grid = GameBasicsScene.Add<BlocksGrid>(board, "BlocksGrid", -2.5f * BlocksGrid.BLOCK_WIDTH, 3f * BlocksGrid.BLOCK_HEIGHT - 0.2f);
 		grid.colorBlockPrefab = colorBlockPrefab;
-		grid.newBlocksFallFromPosition = Child(grid.transform, "NewBlocksFallFrom", new Vector3(0f, 1.5f, 0f)).transform;
+		grid.newBlocksFallFromPosition = GameBasicsScene.Child(grid.transform, "NewBlocksFallFrom", 0f, 1.5f).transform;
 		manager.blocksGrid = grid;
 
-		GameEndingWarning warning = Child(board, "GameEndingWarning", new Vector3(0f, 0f, -1.5f)).AddComponent<GameEndingWarning>();
+		GameEndingWarning warning = GameBasicsScene.Add<GameEndingWarning>(board, "GameEndingWarning", 0f, 0f);
 		warning.flashSprites = new PackedSprite[] {
-			Sprite(warning.transform, "FlashLeft", new Vector3(-3f, 0f, 0f), "RedFlash"),
-			Sprite(warning.transform, "FlashRight", new Vector3(3f, 0f, 0f), "RedFlash")
+			GameBasicsScene.Sprite(warning.transform, "WarningFlashLeft", -3f, 0f),
+			GameBasicsScene.Sprite(warning.transform, "WarningFlashRight", 3f, 0f)
 		};
 		manager.gameEndingWarning = warning;
 
-		// Paused: the modal comes down to the middle of the board, the dim blocker behind it.
-		Transform pauseModal = Child(board, "PauseModal", new Vector3(0f, 20f, -5f)).transform;
-		Label(pauseModal, "PausedCaption", new Vector3(0f, 1.5f, 0f), "Paused");
-		Button<UIButton>(pauseModal, "Resume", new Vector3(0f, 0f, 0f), manager, "ResumeGame");
-		Button<UIButton>(pauseModal, "Menu", new Vector3(0f, -1f, 0f), manager, "LoadMenu");
+		Transform pauseModal = GameBasicsScene.Child(board, "PauseModal", 0f, 20f).transform;
+		pauseModal.localPosition = new Vector3(0f, 20f, -5f);
+		GameBasicsScene.Label(pauseModal, "PausedCaption", 0f, 1.5f, "PAUSED");
+		GameBasicsScene.Button(pauseModal, "ResumeButton", 0f, 0f, manager, "ResumeGame", true);
+		GameBasicsScene.Button(pauseModal, "PauseMenuButton", 0f, -1.2f, manager, "LoadMenu", true);
 		manager.pauseModal = pauseModal;
-		manager.blackDimOverlayBlocker = Sprite(board, "DimBlocker", new Vector3(0f, 30f, 0f), "Black").transform;
+		manager.blackDimOverlayBlocker = GameBasicsScene.Sprite(board, "DimBlocker", 0f, 30f).transform;
 
-		CountdownTimer timer = Child(game.transform, "CountdownTimer", Vector3.zero).AddComponent<CountdownTimer>();
-		manager.countDownTimer = timer;
+		manager.countDownTimer = GameBasicsScene.Add<CountdownTimer>(game.transform, "CountdownTimer", 0f, 0f);
 
-		GetReadyCountdown getReady = Child(game.transform, "GetReadyCountdown", new Vector3(0f, 30f, -3f)).AddComponent<GetReadyCountdown>();
+		GetReadyCountdown getReady = GameBasicsScene.Add<GetReadyCountdown>(game.transform, "GetReadyCountdown", 0f, 30f);
 		getReady.zIndex = -3f;
-		getReady.readyText = Label(getReady.transform, "ReadyText", Vector3.zero, "Get ready");
-		getReady.goText = Label(getReady.transform, "GoText", Vector3.zero, "Go!");
-		getReady.timesUpText = Label(getReady.transform, "TimesUpText", Vector3.zero, "Time's up!");
+		getReady.readyText = GameBasicsScene.Label(getReady.transform, "ReadyText", 0f, 0f, "GET READY");
+		getReady.goText = GameBasicsScene.Label(getReady.transform, "GoText", 0f, 0f, "GO!");
+		getReady.timesUpText = GameBasicsScene.Label(getReady.transform, "TimesUpText", 0f, 0f, "TIME'S UP!");
 		manager.getReadyCountdown = getReady;
 
 		manager.gameOverModal = BuildGameOverModal(game.transform);
 
-		PowerupEffectManager effects = Child(game.transform, "PowerupEffectManager", Vector3.zero).AddComponent<PowerupEffectManager>();
+		PowerupEffectManager effects = GameBasicsScene.Add<PowerupEffectManager>(game.transform, "PowerupEffectManager", 0f, 0f);
 		effects.bombPulseRingPrefab = pulseRingPrefab;
 		effects.crossBombEnergyBeamPrefab = beamPrefab;
 		effects.wildguyEffectPrefab = wildguyPrefab;
 
-		CombatTextManager combatTexts = Child(game.transform, "CombatTextManager", Vector3.zero).AddComponent<CombatTextManager>();
-		combatTexts.combatTextPrefab = combatTextPrefab;
+		CombatTextManager combatTexts = GameBasicsScene.Add<CombatTextManager>(game.transform, "CombatTextManager", 0f, 0f);
+		combatTexts.combatTextPrefab = combatTextPrefab.gameObject;
 		combatTexts.leftXBound = -2.8f;
 		combatTexts.rightXBound = 2.8f;
 
-		CameraShaker shaker = Child(game.transform, "CameraShaker", Vector3.zero).AddComponent<CameraShaker>();
-		shaker.cam = Camera.main;
+		GameBasicsScene.Add<CameraShaker>(game.transform, "CameraShaker", 0f, 0f).cam = Camera.main;
 
-		ObjectPoolPrespawner prespawner = new GameObject("ObjectPoolPrespawner").AddComponent<ObjectPoolPrespawner>();
+		// Destroys its own object once the pools are warm.
+		ObjectPoolPrespawner prespawner = GameBasicsScene.Add<ObjectPoolPrespawner>(null, "ObjectPoolPrespawner", 0f, 0f);
 		prespawner.objectsToPrespawn = new ObjectPoolPrespawnItem[] {
 			new ObjectPoolPrespawnItem { obj = colorBlockPrefab, numberOfItemsToSpawn = 50 },
-			new ObjectPoolPrespawnItem { obj = combatTextPrefab, numberOfItemsToSpawn = 6 },
+			new ObjectPoolPrespawnItem { obj = combatTextPrefab.gameObject, numberOfItemsToSpawn = 6 },
 			new ObjectPoolPrespawnItem { obj = pulseRingPrefab, numberOfItemsToSpawn = 4 },
 			new ObjectPoolPrespawnItem { obj = beamPrefab, numberOfItemsToSpawn = 2 },
 			new ObjectPoolPrespawnItem { obj = wildguyPrefab, numberOfItemsToSpawn = 4 }
 		};
 	}
 
-	// A block: its collider on the block itself (so look names it by its colour), its body holding
-	// the background, selection and glow sprites and the multiplier label.
-	static GameObject ColorBlockPrefab(Transform parent) {
-		GameObject go = Child(parent, "ColorBlock", Vector3.zero);
-		BoxCollider box = go.AddComponent<BoxCollider>();
+	// A block: its collider on the block itself, so look names it by its colour; its body, which
+	// shakes, holds the face (a state for each colour and kind), the selection, the glow or drop
+	// shadow and the multiplier label.
+	static GameObject ColorBlockPrefab(Transform prefabs) {
+		ColorBlock block = GameBasicsScene.Add<ColorBlock>(prefabs, "ColorBlock", 0f, 0f);
+		BoxCollider box = block.gameObject.AddComponent<BoxCollider>();
 		box.size = new Vector3(BlocksGrid.BLOCK_WIDTH, BlocksGrid.BLOCK_HEIGHT, 0.2f);
-		ColorBlock block = go.AddComponent<ColorBlock>();
 		block.blockColliders = new BoxCollider[] { box };
-		block.bodyObject = Child(go.transform, "Body", Vector3.zero);
-		string[] states = new string[BlockColors.Length * 7 + 1];
-		int i = 0;
-		foreach (string c in BlockColors) {
-			foreach (string suffix in new[] { "", "Happy", "Blinking", "Bomb", "Cross", "Clock", "MultiplierPowerup" }) {
-				states[i++] = c + suffix;
+		block.bodyObject = GameBasicsScene.Child(block.transform, "Body", 0f, 0f);
+		Transform body = block.bodyObject.transform;
+		block.backgroundSprite = GameBasicsScene.Sprite(body, "Face", 0f, 0f, "WildGuy");
+		foreach (string color in blockColors) {
+			foreach (string look in blockLooks) {
+				block.backgroundSprite.AddAnim(color + look);
 			}
 		}
-		states[i] = "WildGuy";
-		block.backgroundSprite = Sprite(block.bodyObject.transform, "Background", Vector3.zero, states);
-		block.selectionSprite = Sprite(block.bodyObject.transform, "Selection", new Vector3(0f, 0f, -0.001f), "Selection");
-		block.glowSprite = Sprite(block.bodyObject.transform, "Glow", new Vector3(0f, 0f, 0.002f), "WhiteGlow", "DropShadow");
-		block.multiplierText = Label(block.bodyObject.transform, "MultiplierText", new Vector3(0f, 0f, -0.01f), "");
-		return go;
+		block.selectionSprite = GameBasicsScene.Sprite(body, "Selection", 0f, 0f, "Selection");
+		block.glowSprite = GameBasicsScene.Sprite(body, "Glow", 0f, 0f, "WhiteGlow", "DropShadow");
+		block.multiplierText = GameBasicsScene.Label(body, "MultiplierText", 0f, 0f, "");
+		return block.gameObject;
 	}
 
-	static GameObject EffectPrefab<T>(Transform parent, string name) where T : Component {
-		GameObject go = Child(parent, name, Vector3.zero);
-		go.AddComponent<PackedSprite>().states = new string[] { name };
-		go.AddComponent<T>();
-		return go;
+	static GameObject EffectPrefab<T>(Transform prefabs, string name) where T : Component {
+		GameObject effect = GameBasicsScene.Sprite(prefabs, name, 0f, 0f, name).gameObject;
+		effect.AddComponent<T>();
+		return effect;
 	}
 
-	// The results screen, off screen until the screens manager brings it in, with its level-up modal.
+	// The results screen, off screen until the screens manager brings it in, and its level-up modal.
 	static GameOverModal BuildGameOverModal(Transform parent) {
-		GameOverModal modal = Child(parent, "GameOverModal", new Vector3(0f, -30f, -4f)).AddComponent<GameOverModal>();
+		GameOverModal modal = GameBasicsScene.Add<GameOverModal>(parent, "GameOverModal", -10f, 0f);
 		modal.gameScreenType = GameScreenType.GameOver;
-		modal.panelCaption = Label(modal.transform, "Caption", new Vector3(0f, 3f, 0f), "Game Over");
-		modal.scoreText = Label<ExtendedSpriteText>(modal.transform, "ScoreText", new Vector3(0f, 1.8f, 0f), "");
-		modal.coinIcon = Sprite(modal.transform, "CoinIcon", new Vector3(-1.5f, 0.8f, 0f), "coins");
-		modal.coinsText = Label<ExtendedSpriteText>(modal.transform, "CoinsText", new Vector3(-1f, 0.8f, 0f), "");
-		modal.xpIcon = Sprite(modal.transform, "XpIcon", new Vector3(0.5f, 0.8f, 0f), "level");
-		modal.xpText = Label<ExtendedSpriteText>(modal.transform, "XpText", new Vector3(1f, 0.8f, 0f), "");
-		foreach (ExtendedSpriteText t in new[] { modal.scoreText, modal.coinsText, modal.xpText }) {
-			t.pulsateSize = 1.2f;
-			t.pulsateSpeed = 0.3f;
-		}
-		modal.tipText = Label(modal.transform, "TipText", new Vector3(0f, -0.5f, 0f), "");
-		Button<UIButton>(modal.transform, "Menu", new Vector3(-1.2f, -2.5f, 0f), modal, "LoadMenu");
-		modal.playButton = Button<UIActionBtn>(modal.transform, "Replay", new Vector3(1.2f, -2.5f, 0f), modal, "Replay");
+		Transform t = modal.transform;
+		modal.panelCaption = GameBasicsScene.Label(t, "GameOverCaption", 0f, 3.4f, "GAME OVER");
+		modal.scoreText = GameBasicsScene.PulsingLabel(t, "FinalScore", 0f, 2.2f);
+		modal.coinIcon = GameBasicsScene.Sprite(t, "EarnedCoinsIcon", -1.6f, 1f, "coins");
+		modal.coinsText = GameBasicsScene.PulsingLabel(t, "EarnedCoins", -1f, 1f);
+		modal.xpIcon = GameBasicsScene.Sprite(t, "EarnedXpIcon", 0.6f, 1f, "xp");
+		modal.xpText = GameBasicsScene.PulsingLabel(t, "EarnedXp", 1.2f, 1f);
+		modal.tipText = GameBasicsScene.Label(t, "Tip", 0f, -0.5f, "");
+		GameBasicsScene.Button(t, "GameOverMenuButton", -1.4f, -3f, modal, "LoadMenu", true);
+		modal.playButton = GameBasicsScene.Button(t, "ReplayButton", 1.4f, -3f, modal, "Replay", true);
 
-		LevelUpScreen levelUp = Child(parent, "LevelUpScreen", new Vector3(0f, -40f, -6f)).AddComponent<LevelUpScreen>();
+		LevelUpScreen levelUp = GameBasicsScene.Add<LevelUpScreen>(parent, "LevelUpScreen", -10f, 0f);
 		levelUp.gameScreenType = GameScreenType.MenuLevelUp;
-		levelUp.panelCaption = Label(levelUp.transform, "Caption", new Vector3(0f, 2f, 0f), "");
-		levelUp.newLevel = Label(levelUp.transform, "NewLevel", new Vector3(0f, 1f, 0f), "");
-		levelUp.rewardTypeIcon = Sprite(levelUp.transform, "RewardIcon", new Vector3(-0.6f, 0f, 0f), "coins", "diamonds");
-		levelUp.rewardAmountX = Label(levelUp.transform, "RewardX", new Vector3(-0.2f, 0f, 0f), "x");
-		levelUp.rewardAmount = Label(levelUp.transform, "RewardAmount", new Vector3(0.4f, 0f, 0f), "");
-		Button<UIButton>(levelUp.transform, "GoBack", new Vector3(0f, -1.5f, 0f), levelUp, "GoBack");
+		t = levelUp.transform;
+		levelUp.panelCaption = GameBasicsScene.Label(t, "LevelUpCaption", 0f, 2.4f, "");
+		levelUp.newLevel = GameBasicsScene.Label(t, "NewLevel", 0f, 1.4f, "");
+		levelUp.rewardTypeIcon = GameBasicsScene.Sprite(t, "RewardIcon", -0.8f, 0f, "coins", "diamonds");
+		levelUp.rewardAmountX = GameBasicsScene.Label(t, "RewardX", -0.3f, 0f, "X");
+		levelUp.rewardAmount = GameBasicsScene.Label(t, "RewardAmount", 0.4f, 0f, "");
+		GameBasicsScene.Button(t, "LevelUpBackButton", 0f, -1.6f, levelUp, "GoBack", true);
 		modal.levelUpScreen = levelUp;
 		return modal;
 	}
 
-	static PowerBar Bar(Transform parent, string name, Vector3 position) {
-		PowerBar bar = Child(parent, name, position).AddComponent<PowerBar>();
-		bar.barSprite = Sprite(bar.transform, "Bar", Vector3.zero, "Bar");
+	// A bar two units wide that the power truncates from the right, with its edge marker.
+	static PowerBar Bar(Transform parent, string name, float x, float y) {
+		PowerBar bar = GameBasicsScene.Add<PowerBar>(parent, name, x, y);
+		bar.barSprite = GameBasicsScene.Sprite(bar.transform, name + "Fill", 0f, 0f);
 		bar.barSprite.width = 2f;
 		bar.barSprite.height = 0.2f;
-		bar.barEdgeSprite = Sprite(bar.transform, "Edge", Vector3.zero, "Edge");
+		bar.barEdgeSprite = GameBasicsScene.Sprite(bar.transform, name + "Edge", 0f, 0f);
 		return bar;
-	}
-
-	static GameObject Child(Transform parent, string name, Vector3 localPosition) {
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent;
-		go.transform.localPosition = localPosition;
-		return go;
-	}
-
-	static PackedSprite Sprite(Transform parent, string name, Vector3 localPosition, params string[] states) {
-		PackedSprite sprite = Child(parent, name, localPosition).AddComponent<PackedSprite>();
-		sprite.states = states;
-		sprite.PlayAnim(states[0]);
-		return sprite;
-	}
-
-	static SpriteText Label(Transform parent, string name, Vector3 localPosition, string text) {
-		return Label<SpriteText>(parent, name, localPosition, text);
-	}
-
-	static T Label<T>(Transform parent, string name, Vector3 localPosition, string text) where T : SpriteText {
-		T label = Child(parent, name, localPosition).AddComponent<T>();
-		label.Text = text;
-		return label;
-	}
-
-	static T Button<T>(Transform parent, string name, Vector3 localPosition, MonoBehaviour script, string method) where T : UIButton {
-		T button = Child(parent, name, localPosition).AddComponent<T>();
-		button.scriptWithMethodToInvoke = script;
-		button.methodToInvoke = method;
-		return button;
 	}
 }
