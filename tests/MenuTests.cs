@@ -293,4 +293,11 @@ public class MenuTests : IDisposable {
 		Assert.True(world.WaitFor(() => IAPManager.Current.IsInitialized, 2));
 		Assert.Equal(before, count());
 	}
+
+	[Fact]
+	public void OnAnIPhone5ScreenTheLeaderboardTakesThatScreensOffset() {
+		Camera.PixelHeight = 1136;
+		world.Start();
+		Assert.Equal(-0.4f, UnityEngine.Object.FindObjectOfType<ScoreLeaderboard>().transform.localPosition.y, 3);
+	}
 }

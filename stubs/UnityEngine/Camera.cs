@@ -1,9 +1,10 @@
-// Stand-in for the engine's (Unity) camera: orthographic, size 5, 640 x 960 pixels, looking along +z.
+// Stand-in for the engine's (Unity) camera: orthographic, size 5, 640 x 960 pixels (the screen), looking along +z.
 using System.Linq;
 
 namespace UnityEngine {
 	public class Camera : Behaviour {
-		public const int PixelWidth = 640, PixelHeight = 960;
+		// The device's screen; a test may make it another device's (a reset gives this one back).
+		public static int PixelWidth = 640, PixelHeight = 960;
 		public bool orthographic = true;
 		public float orthographicSize = 5f;
 		public float nearClipPlane = 0.3f, farClipPlane = 1000f;

@@ -230,6 +230,8 @@ namespace UnityEngine {
 			foreach (Action hook in ResetHooks) hook();
 			Time.Reset();
 			Input.Reset();
+			Camera.PixelWidth = 640;
+			Camera.PixelHeight = 960;
 			clockOffset = clock.Elapsed.TotalSeconds;
 			frame = 0;
 			quit = false;
