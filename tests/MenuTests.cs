@@ -255,15 +255,15 @@ public class MenuTests : IDisposable {
 	public void EnergyRegeneratesOverTime() {
 		world.Config(c => {
 			c["maxGeneratedEnergy"] = 7;
-			c["energyRegenTimeInSeconds"] = 5;
+			c["energyRegenTimeInSeconds"] = 2;
 		});
 		world.Start();
 		Assert.True(world.WaitFor(() => GameSettingsManager.Current.GetActiveGameSettings().maxGeneratedEnergy == 7, 3));
 		// The next start runs the energy clock on the settings the first one kept.
 		world.Restart();
 		Assert.True(world.WaitForLabel("MoreInLabel", "MORE IN", 2));
-		Assert.True(world.WaitForLabel("ExtraEnergyText", "+1 EXTRA ENERGY", 6));
-		Assert.True(world.WaitForLabel("ExtraEnergyText", "+2 EXTRA ENERGY", 6));
+		Assert.True(world.WaitForLabel("ExtraEnergyText", "+1 EXTRA ENERGY", 4));
+		Assert.True(world.WaitForLabel("ExtraEnergyText", "+2 EXTRA ENERGY", 4));
 		Assert.True(world.WaitFor(() => world.Label("MoreInLabel") == null, 2));
 	}
 

@@ -268,7 +268,8 @@ public class ProfileTests : IDisposable {
 		typeof(BribetiaManager).GetField("_host", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
 			.SetValue(BribetiaManager.Current, "http://127.0.0.1:" + ((System.Net.IPEndPoint)dropper.LocalEndpoint).Port);
 		int attempts = 0;
-		System.Threading.Tasks.Task.Run(() => {
+		// A thread of its own: a busy pool would leave the connections unanswered.
+		new System.Threading.Thread(() => {
 			try {
 				while (true) {
 					using (System.Net.Sockets.TcpClient client = dropper.AcceptTcpClient()) {
@@ -277,13 +278,13 @@ public class ProfileTests : IDisposable {
 					}
 				}
 			} catch (Exception) { }
-		});
+		}) { IsBackground = true }.Start();
 		try {
 			BribetiaManager.Current.GetProfile(p => { }, e => { });
-			Assert.True(WaitFor(() => !BribetiaManager.Current.IsConnected, 3));
+			Assert.True(WaitFor(() => !BribetiaManager.Current.IsConnected, 10));
 			int before = attempts;
-			WaitFor(() => false, 4.5f);
-			Assert.InRange(attempts - before, 4, 24);
+			WaitFor(() => false, 5.5f);
+			Assert.InRange(attempts - before, 4, 30);
 		} finally {
 			dropper.Stop();
 		}
