@@ -36,9 +36,10 @@ namespace HTTP {
 		}
 
 		/// <summary>
-		/// Sends the request; completed runs on the main thread in a later frame, once, unless the request was aborted.
+		/// Sends the request; completed runs on the main thread in a later frame, once, unless the request was aborted or the player reset.
 		/// </summary>
 		public void Send(Action<Request> completed) {
+			int world = Player.world;
 			Task.Run(async () => {
 				try {
 					HttpRequestMessage message = new HttpRequestMessage(new HttpMethod(method), uri);
@@ -62,7 +63,7 @@ namespace HTTP {
 				}
 				isDone = true;
 				Player.Post(() => {
-					if (!cancel.IsCancellationRequested && completed != null) {
+					if (!cancel.IsCancellationRequested && completed != null && world == Player.world) {
 						completed(this);
 					}
 				});

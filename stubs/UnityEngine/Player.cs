@@ -27,6 +27,8 @@ namespace UnityEngine {
 		internal static bool building;
 		internal static int frame;
 		internal static bool quit;
+		// Counts resets, so that an answer to a request of an earlier world is not run in this one.
+		internal static int world;
 
 		public static readonly List<Func<IEnumerable<string>>> LookHooks = new List<Func<IEnumerable<string>>>();
 		public static readonly List<Func<string, bool>> TapHooks = new List<Func<string, bool>>();
@@ -236,6 +238,7 @@ namespace UnityEngine {
 			frame = 0;
 			quit = false;
 			Errors.Clear();
+			world++;
 			Application.loadedLevelName = "";
 		}
 
