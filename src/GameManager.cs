@@ -773,7 +773,7 @@ public class GameManager : MonoBehaviour
 		// handles the chains.
 		GetExtraBlocksToDestroyForPowerupBlocks (block, blockMatchingColor, extraBlocksToDestroy, false);
 		
-		if(block.blockType == BlockType.TimePowerup) {
+		if(block.blockType == BlockType.TimePowerup && !block.Destroyed && !block.Despawned) {
 			_currentMatchStat.amountOfClocks += 1;
 			
 			float extraTimeOnClockPowerup = GameSettingsManager.Current.GetActiveGameSettings().extraTimeOnClockPowerup;
@@ -788,7 +788,7 @@ public class GameManager : MonoBehaviour
 			ShowScoreCombatText("+" + extraTimeOnClockPowerupAsInt + " " + LocalizationManager.Current.COMBAT_TEXT_PLUS_SECONDS, block.transform.position, ColorBlockUtility.GetBlockColorAsRealColor (block.blockColor));
 		}
 		
-		if(block.blockType == BlockType.Multiplier2X) {
+		if(block.blockType == BlockType.Multiplier2X && !block.Destroyed && !block.Despawned) {
 			// Add the score multiplier!
 			SoundManager.Current.Play(GameSounds.Multiplier);
 			// In single-move mode the multiplier only doubles this move, and MakeMatchAttemptCR

@@ -4,8 +4,9 @@ using UnityEngine;
 /// <summary>
 /// Instantiates prefabs, optionally through a pool per prefab. Destroy gives a pooled object back
 /// to its pool, inactive; the next pooled Instantiate of that prefab hands it out again, active
-/// with all its children (callers deactivate rows recursively before giving them back), with its
-/// components as they were (their Awake does not run again). Other objects are destroyed.
+/// with all its children (callers deactivate rows recursively before giving them back), with the
+/// prefab's local position, rotation and scale as a fresh instance, and with its components as
+/// they were (their Awake does not run again). Other objects are destroyed.
 /// </summary>
 public static class InstantiateUtility {
 	private static Dictionary<GameObject, Queue<GameObject>> _pools = new Dictionary<GameObject, Queue<GameObject>>(ReferenceEqualityComparer.Instance);
@@ -26,6 +27,9 @@ public static class InstantiateUtility {
 				// An object destroyed while pooled, say with its scene, is dropped.
 				if (pooled != null) {
 					pooled.SetActiveRecursively(true);
+					pooled.transform.localPosition = prefab.transform.localPosition;
+					pooled.transform.localRotation = prefab.transform.localRotation;
+					pooled.transform.localScale = prefab.transform.localScale;
 					return pooled;
 				}
 				_prefabOfPooledObject.Remove(pooled);

@@ -3,8 +3,9 @@
  * authenticates again. The public ReportScore scales the score, then the private overload allows
  * only one report in flight at a time. It attaches one-shot success and failure handlers to
  * GameCenterManager events. Failed scores are merged per player and category and saved through
- * EncryptedPlayerPrefs. Once Initialize has hooked authentication, each authentication reloads
- * that queue and sends it one score after another, stopping at the first failure.
+ * EncryptedPlayerPrefs; the saved queue is loaded when the manager wakes. Once Initialize has
+ * hooked authentication, each authentication reloads that queue and sends it one score after
+ * another, stopping at the first failure.
  */
 using UnityEngine;
 using System.Collections.Generic;
@@ -17,7 +18,7 @@ public class LeaderboardManager : MonoBehaviour
 	/// </summary>
 	private bool _reportingScore 							= false;
 	/// <summary>
-	/// Set for the whole chain of queued sends and cleared only when the queue runs empty.
+	/// Set for the whole chain of queued sends and cleared when the queue runs empty or a send fails.
 	/// </summary>
 	private bool _syncingUnsyncedLeaderboardScores 			= false;
 	public  bool usesDecimalNumbersInITunesConnect = true;
@@ -30,6 +31,7 @@ public class LeaderboardManager : MonoBehaviour
 	{
 		// The last instance to wake becomes Current; OnDestroy clears it.
 		_current = this;
+		LoadLocallyStoredUnsyncedLeaderboardScores();
 	}
 	
 	public static LeaderboardManager Current
@@ -130,8 +132,6 @@ public class LeaderboardManager : MonoBehaviour
 		SyncNextUnsyncedLeaderboardScore (delegate (bool result) {
 			if (result)
 			{
-				// When the result is false, the chain stops here without clearing the syncing
-				// flag.
 				if (_unsyncedLeaderboardScores.Count > 0)
 				{
 					SyncUnsyncedLeaderboardScoresRecursive();
@@ -140,6 +140,11 @@ public class LeaderboardManager : MonoBehaviour
 				{
 					_syncingUnsyncedLeaderboardScores = false;
 				}
+			}
+			else
+			{
+				// A failed send ends the chain; the next authentication starts it again.
+				_syncingUnsyncedLeaderboardScores = false;
 			}
 		});
 	}

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 /// <summary>
 /// Keeps the player's profiles in EncryptedPlayerPrefs. Initialize loads them, or makes the first
 /// one on a first install; the server profile that arrives with NotifyProfileUpdated is handed to
-/// each of them.
+/// each of them, and NotifyLoggedOut clears their stored leaderboard.
 /// </summary>
 public class PlayerProfileManager : MonoBehaviour {
 	private const string PLAYER_PROFILES_KEY = "PLAYER_PROFILES";
@@ -33,10 +33,12 @@ public class PlayerProfileManager : MonoBehaviour {
 
 	void OnEnable() {
 		Messenger<BribetiaProfileObject>.AddListener("NotifyProfileUpdated", OnNotifyProfileUpdated);
+		Messenger.AddListener("NotifyLoggedOut", OnNotifyLoggedOut);
 	}
 
 	void OnDisable() {
 		Messenger<BribetiaProfileObject>.RemoveListener("NotifyProfileUpdated", OnNotifyProfileUpdated);
+		Messenger.RemoveListener("NotifyLoggedOut", OnNotifyLoggedOut);
 	}
 
 	/// <summary>
@@ -75,6 +77,15 @@ public class PlayerProfileManager : MonoBehaviour {
 		foreach (PlayerProfile playerProfile in playerProfiles) {
 			if (playerProfile is CutiesPlayerProfile) {
 				((CutiesPlayerProfile)playerProfile).UpdateLastKnownBribetiaProfile(profile);
+			}
+		}
+	}
+
+	// The signed-out account's leaderboard is forgotten, so the menu offers sign-in again.
+	private void OnNotifyLoggedOut() {
+		foreach (PlayerProfile playerProfile in playerProfiles) {
+			if (playerProfile is CutiesPlayerProfile) {
+				((CutiesPlayerProfile)playerProfile).UpdateLeaderboardObjects(null, true);
 			}
 		}
 	}

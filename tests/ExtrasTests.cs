@@ -20,10 +20,13 @@ public class ExtrasTests : IDisposable {
 		LeaderboardManager.Current.ShowLeaderboard("weekly");
 		Assert.Contains("leaderboard weekly not shown", world.Said);
 
+		// Started again, a new report joins the queue saved before.
 		world.Restart();
+		LeaderboardManager.Current.ReportScore(3f, "daily");
 		Assert.DoesNotContain("weekly", PlayerPrefs.GetString("UnsyncedLeaderboardScores"));
-		LeaderboardScore queued = LeaderboardScore.Deserialize(Assert.Single(SerializeItem.Deserialize(EncryptedPlayerPrefs.GetString("UnsyncedLeaderboardScores")).Items));
-		Assert.Equal((GameCenterBinding.playerIdentifier(), "weekly", 1234f), (queued.playerId, queued.categoryId, queued.score));
+		List<LeaderboardScore> queued = SerializeItem.Deserialize(EncryptedPlayerPrefs.GetString("UnsyncedLeaderboardScores")).Items.Select(LeaderboardScore.Deserialize).ToList();
+		Assert.Equal(new[] { ("weekly", 1234f), ("daily", 300f) }, queued.Select(q => (q.categoryId, q.score)));
+		Assert.Equal(GameCenterBinding.playerIdentifier(), queued[0].playerId);
 	}
 
 	[Fact]

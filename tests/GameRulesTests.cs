@@ -192,6 +192,15 @@ public class GameRulesTests : IClassFixture<RulesWorld> {
 	}
 
 	[Fact]
+	public void AClockThatABombOfTheSameDragAlsoBlastsAddsItsTimeOnce() {
+		NewRound();
+		ColorBlock[,] g = Lay((3, 1, 'P'), (3, 2, 'O'), (3, 3, 'T'));
+		float left = Game.countDownTimer.GetTimeRemaining();
+		Drag(g, (3, 1), (3, 2), (3, 3));
+		Assert.InRange(Game.countDownTimer.GetTimeRemaining() - left, 4.4f, 5f);
+	}
+
+	[Fact]
 	public void AClockAddsFiveSecondsAndAMultiplierRaisesTheMultiplier() {
 		NewRound();
 		ColorBlock[,] g = Lay((3, 1, 'P'), (3, 2, 'T'), (3, 3, 'P'));

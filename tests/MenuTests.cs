@@ -80,6 +80,17 @@ public class MenuTests : IDisposable {
 	}
 
 	[Fact]
+	public void AfterSigningOutANewStartOffersSignInAgain() {
+		world.Start();
+		world.SignIn();
+		Tap("SettingsButton");
+		Tap("SignOutButton");
+		world.Restart();
+		Assert.True(world.WaitToSee("button LoginButton", 3));
+		Assert.False(world.Sees("Row"));
+	}
+
+	[Fact]
 	public void TheWeeksLeaderboardAProfileAGiftOfEnergyAndAnInvite() {
 		string alice = world.OtherPlayer("alice", "Alice Smith", 4200);
 		world.OtherPlayer("bob", "Bob", 1500);
@@ -177,6 +188,16 @@ public class MenuTests : IDisposable {
 		Tap("InGameCoinBuyButton");
 		Assert.True(world.WaitForLabel("CoinsText", "1,500", 3));
 		Assert.Equal("5", world.Label("DiamondsText"));
+	}
+
+	[Fact]
+	public void AShopOpenedASecondTimeShowsItsRows() {
+		world.Start();
+		Tap("CoinsButton");
+		Assert.True(world.WaitToSee("button InGameCoinBuyButton", 2));
+		Tap("CoinsShopCloseButton");
+		Tap("CoinsButton");
+		Assert.True(world.WaitToSee("button InGameCoinBuyButton", 2));
 	}
 
 	[Fact]

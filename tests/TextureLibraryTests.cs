@@ -75,6 +75,11 @@ public class TextureLibraryTests {
 	}
 
 	[Fact]
+	public void HslWithNoShiftKeepsYellow() {
+		AllNear(new Color(1f, 1f, 0f, 1f), new HSLTextureWorker().ExecuteImmediate(Flat(2, 2, new Color(1f, 1f, 0f, 1f)), new TextureInfo(2, 2)));
+	}
+
+	[Fact]
 	public void SolidifyFillsATransparentPixelFromItsNeighbours() {
 		Texture2D image = Image(4, 4, (x, y) => x == 1 && y == 2 ? Color.clear : new Color(1f, 0.5f, 0f, 1f));
 		Texture2D result = new SolidifyTextureWorker().ExecuteImmediate(image, new TextureInfo(4, 4));
@@ -158,6 +163,16 @@ public class TextureLibraryTests {
 		UIntARGBColor[] shrunk = lanczos.RawEnd();
 		Assert.Equal(2 * 3, shrunk.Length);
 		Assert.All(shrunk, p => Assert.True(Math.Abs((int)p.R - 0x33) <= 1 && Math.Abs((int)p.G - 0x66) <= 1 && Math.Abs((int)p.B - 0x99) <= 1 && p.A == 0xFF, p.ToString()));
+	}
+
+	[Fact]
+	public void LanczosArrayFormKeepsAnOpaqueWhiteImageOpaqueAndWhite() {
+		UIntARGBColor[] white = new UIntARGBColor[32 * 32];
+		for (int i = 0; i < white.Length; i++) white[i] = new UIntARGBColor { Value = 0xFFFFFFFF };
+		LanczosTextureResizer lanczos = new LanczosTextureResizer();
+		lanczos.Begin(white, 32, 32, new TextureInfo(32, 32));
+		while (!lanczos.Update()) { }
+		Assert.All(lanczos.RawEnd(), p => Assert.Equal(0xFFFFFFFF, p.Value));
 	}
 
 	[Fact]

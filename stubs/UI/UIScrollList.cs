@@ -20,7 +20,10 @@ public class UIScrollList : MonoBehaviour {
 
 	public void AddItem(UIListItemContainer item) {
 		items.Add(item);
+		// A row keeps its own scale: the list lays it out in its own space, even while the list is scaled out.
+		Vector3 scale = item.transform.localScale;
 		item.transform.parent = transform;
+		item.transform.localScale = scale;
 		item.gameObject.SetActive(true);
 		RepositionItems();
 	}

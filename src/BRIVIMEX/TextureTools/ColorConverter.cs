@@ -184,30 +184,28 @@ namespace BRIVIMEX.TextureTools
         }
 
         /// <summary>
-        /// Exactly 1.0 maps to 255, and anything else maps to floor(v * 256), so 0.5 gives 128 and
+        /// 1.0 and above map to 255, and anything else maps to floor(v * 256), so 0.5 gives 128 and
         /// 0.9921875 gives 254. Scaling by 256 is exact, so every output of ColorByteToFloat
-        /// returns its original byte. Inputs from 255/256 up to just below 1.0 also give 255, and
-        /// values above 1 are not clamped: 1.5 gives 384.
+        /// returns its original byte. Inputs from 255/256 up to just below 1.0 also give 255.
         /// </summary>
         public static uint ColorFloatToUint(float floatv)
         {
-            if (floatv == 1.0f) return 255;
+            if (floatv >= 1.0f) return 255;
             else return (uint)Math.Floor(floatv * 256.0f);
         }
 
         public static uint ColorDoubleToUint(double doublev)
         {
             // The double is narrowed to float before scaling, so flooring happens at float
-            // precision; otherwise the mapping matches ColorFloatToUint.
-            if (doublev == 1.0) return 255;
+            // precision; the mapping matches ColorFloatToUint.
+            if ((float)doublev >= 1.0f) return 255;
             else return (uint)Math.Floor((float)doublev * 256.0f);
         }
 
         public static byte ColorFloatToByte(float floatv)
         {
-            // Uses the same floor(v * 256) mapping, with 1.0 pinned to 255; the result fits a byte
-            // for v from 0 up to 1.
-            if (floatv == 1.0f) return 255;
+            // Uses the same floor(v * 256) mapping, with 1.0 and above pinned to 255.
+            if (floatv >= 1.0f) return 255;
             else return (byte)Math.Floor(floatv * 256.0f);
         }
 
