@@ -319,7 +319,7 @@ public class CutiesPlayerProfile : PlayerProfile {
 		return ht;
 	}
 
-	public override void SetFromHashtable(Hashtable ht) {
+	public void SetFromHashtable(Hashtable ht) {
 		_generatedEnergy = (int)ReadDouble(ht, "generatedEnergy");
 		_allTimeHighScore = (int)ReadDouble(ht, "allTimeHighScore");
 		_lastTimeGeneratedEnergy = ReadTicks(ht, "lastTimeGeneratedEnergy");

@@ -3,7 +3,6 @@
 /// </summary>
 public enum GameScreenType {
 	None,
-	Main,
 	MenuMain,
 	MenuProfile,
 	MenuProfileBar,
@@ -17,7 +16,6 @@ public enum GameScreenType {
 	Upgrade,
 	Tutorial,
 	InboxList,
-	ScoreLeaderboard,
 	LeaderboardResult,
 	GameOver
 }

@@ -8,8 +8,6 @@ using System.Collections;
 public abstract class PlayerProfile : IHashable {
 	public abstract Hashtable GetHashtable();
 
-	public abstract void SetFromHashtable(Hashtable ht);
-
 	protected void Save() {
 		if (PlayerProfileManager.Current != null) {
 			PlayerProfileManager.Current.SaveProfiles();

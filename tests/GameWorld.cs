@@ -3,7 +3,10 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using System.Reflection;
+using System.Text;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -152,5 +155,66 @@ public sealed class GameWorld : IDisposable {
 		string token = Server.SignIn(signInToken, name);
 		Server.PostScore(token, score);
 		return token;
+	}
+}
+
+// Calls on the game-server stand-in for tests: each is one signed plain HTTP call, as a client would make it.
+public static class BribetiaServerCalls {
+	static readonly HttpClient client = new HttpClient();
+
+	/// <summary>Sends a signed request; returns the status, the body, and the access-token header (or null).</summary>
+	public static int Call(this BribetiaServer server, string method, string pathAndQuery, string accessToken, string body, out string responseBody, out string newAccessToken) {
+		string nonce = Guid.NewGuid().ToString("N");
+		string date = DateTime.UtcNow.ToString("R");
+		HttpRequestMessage req = new HttpRequestMessage(new HttpMethod(method), server.BaseUrl + pathAndQuery);
+		req.Headers.TryAddWithoutValidation(BribetiaServer.ACCESS_TOKEN_HEADER, accessToken ?? "");
+		req.Headers.TryAddWithoutValidation(BribetiaServer.NONCE_HEADER, nonce);
+		req.Headers.TryAddWithoutValidation(BribetiaServer.DATE_HEADER, date);
+		req.Headers.TryAddWithoutValidation(BribetiaServer.SIGNATURE_HEADER, BribetiaServer.Sign(method, pathAndQuery, nonce, date, body));
+		if (body != null) {
+			req.Content = new StringContent(body, Encoding.UTF8, "application/json");
+		}
+		HttpResponseMessage res = client.SendAsync(req).GetAwaiter().GetResult();
+		responseBody = res.Content.ReadAsStringAsync().GetAwaiter().GetResult();
+		IEnumerable<string> values;
+		newAccessToken = res.Headers.TryGetValues(BribetiaServer.ACCESS_TOKEN_HEADER, out values) ? values.First() : null;
+		return (int)res.StatusCode;
+	}
+
+	static JToken CallOk(BribetiaServer server, string method, string pathAndQuery, string accessToken, string body) {
+		string text, token;
+		int status = server.Call(method, pathAndQuery, accessToken, body, out text, out token);
+		if (status != 200) {
+			throw new InvalidOperationException(method + " " + pathAndQuery + ": " + status + " " + text);
+		}
+		JToken t = string.IsNullOrWhiteSpace(text) ? null : JsonConvert.DeserializeObject<JToken>(text, new JsonSerializerSettings { DateParseHandling = DateParseHandling.None });
+		return t == null || t.Type == JTokenType.Null ? null : t;
+	}
+
+	/// <summary>Makes or finds the player of a sign-in token; returns an access token for the other calls.</summary>
+	public static string SignIn(this BribetiaServer server, string signInToken, string name = null) {
+		string text, token;
+		string path = "/auth" + (name != null ? "?name=" + Uri.EscapeDataString(name) : "");
+		int status = server.Call("GET", path, signInToken, null, out text, out token);
+		if (status != 200) {
+			throw new InvalidOperationException("auth: " + status + " " + text);
+		}
+		return token;
+	}
+
+	/// <summary>The player's profile as GET /me answers it (facebook_id, currencies, highscore, score, ...).</summary>
+	public static JObject Me(this BribetiaServer server, string accessToken) {
+		return (JObject)CallOk(server, "GET", "/me", accessToken, null);
+	}
+
+	public static void PostScore(this BribetiaServer server, string accessToken, int score, bool lastWeek = false) {
+		CallOk(server, "POST", "/results" + (lastWeek ? "?week=last" : ""), accessToken, new JObject { ["finalScore"] = score }.ToString(Formatting.None));
+	}
+
+	/// <summary>Sends a message ("gift", "energy_request" or "energy_accepted") with one currency payload.</summary>
+	public static void SendMessage(this BribetiaServer server, string accessToken, string recipientFacebookId, string type, string currency, double amount) {
+		JObject m = new JObject { ["type"] = type, ["recipient"] = recipientFacebookId,
+			["payload"] = new JArray(new JObject { ["currency"] = currency, ["transaction"] = amount }) };
+		CallOk(server, "POST", "/messages", accessToken, m.ToString(Formatting.None));
 	}
 }

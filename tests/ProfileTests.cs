@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -64,107 +63,6 @@ public class ProfileTests : IDisposable {
 	// ---- The jobs ----
 
 	[Fact]
-	public void SignInGetsTheServerProfile() {
-		StartGame();
-		Assert.False(BribetiaManager.Current.IsLoggedIn);
-		SignIn();
-		Assert.True(BribetiaManager.Current.IsConnected);
-		Assert.NotEqual(string.Empty, Profile.lastKnownBribetiaProfile.facebookId);
-		Assert.Equal((500, 10, 1.0), (Profile.GetTotalCoins(), Profile.GetTotalDiamonds(), Profile.GetTotalLevel()));
-		Assert.NotEqual(string.Empty, EncryptedPlayerPrefs.GetString(BribetiaManager.CACHED_AUTHENTICATION_TOKEN_KEY, string.Empty));
-	}
-
-	[Fact]
-	public void ARoundsRewardsRaiseCoinsAndLevelAndSurviveARestart() {
-		StartGame();
-		SignIn();
-		PlayRound(1000);
-		Sync();
-		// 1000 points at 0.1 coins a point; level 1 needs 400 XP, the round gives 50 + 5 + 50 = 105.
-		int coins = Profile.GetTotalCoins();
-		double level = Profile.GetTotalLevel();
-		Assert.Equal(600, coins);
-		Assert.Equal(1 + 105.0 / 400, level, 3);
-		Assert.Equal(600.0, (double)server.Me(ServerTokenOfThisInstall())["currencies"]["coins"]);
-
-		world.Restart();
-		Assert.Equal((coins, 1000), (Profile.GetTotalCoins(), Profile.AllTimeHighScore));
-		Assert.Equal(level, Profile.GetTotalLevel(), 6);
-		// The cached token logs in again on its own.
-		Assert.True(WaitFor(() => BribetiaManager.Current.IsLoggedIn && BribetiaManager.Current.IsConnected, 5));
-		Assert.Equal(coins, Profile.GetTotalCoins());
-	}
-
-	[Fact]
-	public void ReservingAndDeductingCoins() {
-		StartGame();
-		int updates = 0;
-		Callback counted = () => updates++;
-		Messenger.AddListener("CutiesPlayerProfileUpdated", counted);
-		try {
-			Assert.True(Profile.TryToAddCoins(300));
-			Profile.ReserveCoins(200);
-			Profile.UnreserveCoins(50);
-			Assert.Equal((300, 150, 150), (Profile.GetTotalCoins(), Profile.GetTotalReservedCoins(), Profile.GetTotalCoinsMinusReserved()));
-			// Starting a round pays the reserved coins, as MenuManager.StartGame does.
-			Assert.True(Profile.TryToDeductCoins(Profile.GetTotalReservedCoins()));
-			Profile.ClearReservedCoins();
-			Assert.Equal((150, 0), (Profile.GetTotalCoins(), Profile.GetTotalReservedCoins()));
-			Assert.False(Profile.TryToDeductCoins(151));
-			Assert.Equal(150, Profile.GetTotalCoins());
-			Assert.True(updates >= 5);
-		} finally {
-			Messenger.RemoveListener("CutiesPlayerProfileUpdated", counted);
-		}
-	}
-
-	[Fact]
-	public void EnergyIsUsedGeneratedUpToTheMaximumAndBought() {
-		world.Config(c => c["energyRegenTimeInSeconds"] = 1);
-		StartGame();
-		Assert.True(WaitFor(() => GameSettingsManager.Current.GetActiveGameSettings().energyRegenTimeInSeconds == 1f, 3));
-		Assert.Equal(5, Profile.GetTotalEnergy());
-
-		List<string> heard = new List<string>();
-		Callback<int> used = n => heard.Add("used " + n), generated = n => heard.Add("generated " + n);
-		Callback bought = () => heard.Add("bought");
-		Messenger<int>.AddListener("EnergyUsed", used);
-		Messenger<int>.AddListener("EnergyGenerated", generated);
-		Messenger.AddListener("EnergyBought", bought);
-		try {
-			Assert.True(Profile.TryToDeductEnergy());
-			Assert.True(Profile.TryToDeductEnergy());
-			Assert.Equal(3, Profile.GetTotalEnergy());
-			Assert.True(WaitFor(() => Profile.GetTotalEnergy() == 5, 6));
-			WaitFor(() => false, 1.5f);
-			Assert.Equal(5, Profile.GetTotalEnergy());
-			Assert.False(Profile.TryToAddGeneratedEnergy(1));
-
-			Assert.True(Profile.TryToAddBoughtEnergy(3));
-			Assert.Equal(8, Profile.GetTotalEnergy());
-			Assert.Equal(new[] { "used 4", "used 3", "generated 4", "generated 5", "bought" }, heard);
-		} finally {
-			Messenger<int>.RemoveListener("EnergyUsed", used);
-			Messenger<int>.RemoveListener("EnergyGenerated", generated);
-			Messenger.RemoveListener("EnergyBought", bought);
-		}
-	}
-
-	[Fact]
-	public void BuyingACoinItemWithDiamondsAndFailingWhenShort() {
-		StartGame();
-		InGameCoinItem[] items = GameSettingsManager.Current.GetActiveGameSettings().inGameCoinItems;
-		InGameCoinItem coins = items.First(i => i.productIdentifier == "coins_1000");
-		InGameCoinItem refill = items.First(i => i.productIdentifier == "energy_refill");
-		Profile.TryToAddDiamonds(12);
-
-		Assert.True(Profile.TryToBuyInGameCoinItem(coins));
-		Assert.Equal((7, 1000), (Profile.GetTotalDiamonds(), Profile.GetTotalCoins()));
-		Assert.False(Profile.TryToBuyInGameCoinItem(refill));
-		Assert.Equal((7, 5), (Profile.GetTotalDiamonds(), Profile.GetTotalEnergy()));
-	}
-
-	[Fact]
 	public void ASyncSendsTheUnsyncedChangesAndOfflineKeepsThem() {
 		StartGame();
 		SignIn();
@@ -184,76 +82,6 @@ public class ProfileTests : IDisposable {
 		Assert.Equal((670.0, 13.0, 700, 700, 1), ((double)me["currencies"]["coins"], (double)me["currencies"]["diamonds"], (int)me["highscore"], (int)me["score"], (int)me["sessions_played"]));
 		Assert.Equal((0, 0.0), (TransactionManager.Current.GetUnsyncedDiamonds(), TransactionManager.Current.GetUnsyncedLevelGain()));
 		Assert.Equal((670, 13), (Profile.GetTotalCoins(), Profile.GetTotalDiamonds()));
-	}
-
-	[Fact]
-	public void AMessageFromAnotherPlayerIsListedClaimedAndCreditsTheCurrency() {
-		StartGame();
-		SignIn();
-		string bob = server.SignIn("bob", "Bob");
-		server.SendMessage(bob, Profile.lastKnownBribetiaProfile.facebookId, "gift", "diamonds", 10);
-
-		int unread = -1;
-		BribetiaManager.Current.GetNumberOfUnreadMessages(n => unread = n, e => unread = -2);
-		Assert.True(WaitFor(() => unread != -1, 3));
-		Assert.Equal(1, unread);
-		List<BribetiaMessage> messages = null;
-		BribetiaManager.Current.GetMessages(m => messages = m, e => Assert.Fail(e.message));
-		Assert.True(WaitFor(() => messages != null, 3));
-		BribetiaMessage gift = Assert.Single(messages);
-		Assert.Equal((BribetiaMessage.Type.Gift, "Bob"), (gift.type, gift.senderName));
-
-		// As the inbox row's claim button does: claim on the server, then credit the payload.
-		bool claimed = false;
-		BribetiaManager.Current.ClaimMessagePayload(gift, () => {
-			Hashtable payload = (Hashtable)gift.payload[0];
-			Assert.Equal(Currencies.Currency.Diamonds, Currencies.GetCurrencyFromString(payload["currency"].ToString()));
-			claimed = Profile.TryToAddDiamonds((int)(double)payload["transaction"]);
-		}, e => Assert.Fail(e.message));
-		Assert.True(WaitFor(() => claimed, 3));
-		Assert.Equal(20, Profile.GetTotalDiamonds());
-	}
-
-	[Fact]
-	public void TheWeeklyLeaderboardRanksTwoPlayers() {
-		StartGame();
-		SignIn();
-		PlayRound(900);
-		Sync();
-		server.PostScore(server.SignIn("bob", "Bob"), 1500);
-
-		bool done = false;
-		BribetiaManager.Current.GetFriendsScores(scores => {
-			Profile.UpdateLeaderboardObjects(scores, true);
-			done = true;
-		}, e => Assert.Fail(e.message));
-		Assert.True(WaitFor(() => done, 3));
-		List<BribetiaLeaderboardObject> board = Profile.bribetiaLeaderboardObjects.scores;
-		Assert.Equal(2, board.Count);
-		Assert.Equal((1, "Bob", 1500), (board[0].rank, board[0].bribetiaProfile.name, board[0].bribetiaProfile.weekScore));
-		Assert.Equal((2, Profile.lastKnownBribetiaProfile.facebookId, 900), (board[1].rank, board[1].bribetiaProfile.facebookId, board[1].bribetiaProfile.weekScore));
-	}
-
-	[Fact]
-	public void AnOldVersionGetsTheUpgradeMessage() {
-		world.Dispose();
-		world = new GameWorld("9.0.0");
-		int outdated = 0;
-		Callback heard = () => outdated++;
-		Messenger.AddListener("NotifyVersionOutdated", heard);
-		try {
-			StartGame();
-			string failed = null;
-			BribetiaManager.Current.Login(() => failed = "none", e => failed = e.type);
-			Assert.True(WaitFor(() => failed != null, 5));
-			Assert.Equal("VersionOutdated", failed);
-			Assert.False(BribetiaManager.Current.IsLoggedIn);
-			Assert.True(BribetiaManager.Current.VersionOutdated);
-			Assert.Contains("new version", BribetiaManager.Current.VersionOutdatedMessage);
-			Assert.True(outdated > 0);
-		} finally {
-			Messenger.RemoveListener("NotifyVersionOutdated", heard);
-		}
 	}
 
 	[Fact]

@@ -1,6 +1,6 @@
 // Stand-in for the game's server ("Bribetia"): players, scores, messages and settings kept in memory, served on 127.0.0.1.
 /*
- * Signed requests (every route but /track, /iab and /images) carry these headers:
+ * Signed requests (every route but /track and /images) carry these headers:
  *   X-Bribetia-Access-Token  the sign-in token for GET /auth (or an access token from before), the access token after
  *   X-Bribetia-Nonce, Date   any text; both go into the signature as sent
  *   X-Bribetia-Signature     lowercase hex SHA-256 of the UTF-8 text
@@ -8,7 +8,7 @@
  *                            (METHOD upper case; path as sent, e.g. "/messages?filter=unread&count=true"; body "" when none)
  *   X-Bribetia-Game, X-Bribetia-Settings-Cell, X-Bribetia-Version  the game's name, settings cell and version
  * Errors are {"error":{"type":T,"message":M}}: 400 Signature (signature missing or wrong), 403 VersionOutdated (version
- * below --min-version), 401 NotLoggedIn (no or unknown access token), 404 NotFound, 400 BadRequest, 400 Verification (/iab).
+ * below --min-version), 401 NotLoggedIn (no or unknown access token), 404 NotFound, 400 BadRequest.
  *
  * Another player by hand (bash, server on port 5080):
  *   s() { printf '%s\n%s\n%s\n%s\n%s' "$1" "$2" n d "$3" | sha256sum | cut -c1-64; }
@@ -27,7 +27,6 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Net;
-using System.Net.Http;
 using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
@@ -50,15 +49,12 @@ public class BribetiaServer : IDisposable {
 		public int highscore, sessionsPlayed;
 		public Dictionary<string, int> weekScores = new Dictionary<string, int>();
 		public List<string> notifications = new List<string> { "other" };
-		public List<string> deviceTokens = new List<string>();
 	}
 
 	/// <summary>The settings JSON served at /game/{appId}/config; tests may replace it at any time.</summary>
 	public string ConfigJson;
 	/// <summary>Requests whose X-Bribetia-Version is below this get 403 VersionOutdated; null checks nothing.</summary>
 	public string MinVersion;
-	/// <summary>The receipt check (/iab) answers unverified unless a test sets this from code.</summary>
-	public bool AcceptReceipts;
 	public double StartCoins = 500;
 	public double StartDiamonds = 10;
 	/// <summary>Every /track body received, in order.</summary>
@@ -72,7 +68,6 @@ public class BribetiaServer : IDisposable {
 	readonly Dictionary<string, Player> _accessTokens = new Dictionary<string, Player>();
 	readonly List<JObject> _messages = new List<JObject>();
 	HttpListener _listener;
-	static readonly HttpClient _client = new HttpClient();
 	static byte[] _png;
 
 	public void Start(int port = 0, string configPath = null, string minVersion = null) {
@@ -136,63 +131,6 @@ public class BribetiaServer : IDisposable {
 	public static string Sign(string method, string pathAndQuery, string nonce, string date, string body) {
 		string text = method.ToUpperInvariant() + "\n" + pathAndQuery + "\n" + (nonce ?? "") + "\n" + (date ?? "") + "\n" + (body ?? "");
 		return Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(text))).ToLowerInvariant();
-	}
-
-	// ---- Helpers for tests: each is one signed plain HTTP call, as a client would make it ----
-
-	/// <summary>Sends a signed request; returns the status, the body, and the access-token header (or null).</summary>
-	public int Call(string method, string pathAndQuery, string accessToken, string body, out string responseBody, out string newAccessToken) {
-		string nonce = Guid.NewGuid().ToString("N");
-		string date = DateTime.UtcNow.ToString("R");
-		HttpRequestMessage req = new HttpRequestMessage(new HttpMethod(method), BaseUrl + pathAndQuery);
-		req.Headers.TryAddWithoutValidation(ACCESS_TOKEN_HEADER, accessToken ?? "");
-		req.Headers.TryAddWithoutValidation(NONCE_HEADER, nonce);
-		req.Headers.TryAddWithoutValidation(DATE_HEADER, date);
-		req.Headers.TryAddWithoutValidation(SIGNATURE_HEADER, Sign(method, pathAndQuery, nonce, date, body));
-		if (body != null) {
-			req.Content = new StringContent(body, Encoding.UTF8, "application/json");
-		}
-		HttpResponseMessage res = _client.SendAsync(req).GetAwaiter().GetResult();
-		responseBody = res.Content.ReadAsStringAsync().GetAwaiter().GetResult();
-		IEnumerable<string> values;
-		newAccessToken = res.Headers.TryGetValues(ACCESS_TOKEN_HEADER, out values) ? values.First() : null;
-		return (int)res.StatusCode;
-	}
-
-	JToken CallOk(string method, string pathAndQuery, string accessToken, string body) {
-		string text, token;
-		int status = Call(method, pathAndQuery, accessToken, body, out text, out token);
-		if (status != 200) {
-			throw new InvalidOperationException(method + " " + pathAndQuery + ": " + status + " " + text);
-		}
-		return Parse(text);
-	}
-
-	/// <summary>Makes or finds the player of a sign-in token; returns an access token for the other helpers.</summary>
-	public string SignIn(string signInToken, string name = null) {
-		string text, token;
-		string path = "/auth" + (name != null ? "?name=" + Uri.EscapeDataString(name) : "");
-		int status = Call("GET", path, signInToken, null, out text, out token);
-		if (status != 200) {
-			throw new InvalidOperationException("auth: " + status + " " + text);
-		}
-		return token;
-	}
-
-	/// <summary>The player's profile as GET /me answers it (facebook_id, currencies, highscore, score, ...).</summary>
-	public JObject Me(string accessToken) {
-		return (JObject)CallOk("GET", "/me", accessToken, null);
-	}
-
-	public void PostScore(string accessToken, int score, bool lastWeek = false) {
-		CallOk("POST", "/results" + (lastWeek ? "?week=last" : ""), accessToken, new JObject { ["finalScore"] = score }.ToString(Formatting.None));
-	}
-
-	/// <summary>Sends a message ("gift", "energy_request" or "energy_accepted") with one currency payload.</summary>
-	public void SendMessage(string accessToken, string recipientFacebookId, string type, string currency, double amount) {
-		JObject m = new JObject { ["type"] = type, ["recipient"] = recipientFacebookId,
-			["payload"] = new JArray(new JObject { ["currency"] = currency, ["transaction"] = amount }) };
-		CallOk("POST", "/messages", accessToken, m.ToString(Formatting.None));
 	}
 
 	// ---- The server ----
@@ -263,7 +201,7 @@ public class BribetiaServer : IDisposable {
 		string[] parts = req.Url.AbsolutePath.Trim('/').Split('/');
 		string route = parts[0];
 
-		// Unsigned: the profile pictures, the tracker and the receipt check.
+		// Unsigned: the profile pictures and the tracker.
 		if (method == "GET" && route == "images" && parts.Length == 2) {
 			return new Reply { bytes = BlankPng() };
 		}
@@ -272,9 +210,6 @@ public class BribetiaServer : IDisposable {
 			TrackedEvents.Add(ev);
 			Console.WriteLine("track " + Str(ev["Event"]) + " " + ev.ToString(Formatting.None));
 			return Json(new JObject { ["ok"] = true });
-		}
-		if (method == "POST" && route == "iab" && parts.Length == 1) {
-			return AcceptReceipts ? Json(new JObject { ["ok"] = true }) : Error(400, "Verification", "The receipt could not be verified");
 		}
 
 		string sig = req.Headers[SIGNATURE_HEADER];
@@ -382,13 +317,9 @@ public class BribetiaServer : IDisposable {
 			p.highscore = Math.Max(p.highscore, score);
 			return Json(Profile(p, WeekScore(p, 0)));
 		}
-		case "POST devicetokens": {
-			string deviceToken = Str(input?["device_token"]);
-			if (deviceToken != null && !p.deviceTokens.Contains(deviceToken)) {
-				p.deviceTokens.Add(deviceToken);
-			}
+		case "POST devicetokens":
+			// The push token is taken and not kept: nothing sends pushes here.
 			return Json(new JObject { ["ok"] = true });
-		}
 		case "GET notifications":
 			return Json(new JArray(p.notifications));
 		case "PUT notifications/2":

@@ -1,4 +1,4 @@
-// Stands in for the Etcetera device-services plug-ins (EtceteraBinding, EtceteraTwoBinding, EtceteraAndroid, EtceteraAndroidManager, P31RemoteNotificationType): badge, local notifications, alerts.
+// Stands in for the Etcetera device-services plug-ins (EtceteraBinding, EtceteraTwoBinding, EtceteraAndroid, EtceteraAndroidManager, P31RemoteNotificationType): badge (not kept), local notifications, alerts.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -8,10 +8,7 @@ public enum P31RemoteNotificationType {
 }
 
 public class EtceteraBinding {
-	static int badgeCount;
-
 	public static void setBadgeCount(int badgeCount) {
-		EtceteraBinding.badgeCount = badgeCount;
 	}
 }
 

@@ -36,7 +36,7 @@ public class FacebookAndroid {
 	}
 
 	/// <summary>
-	/// "fbtoken." followed by this install's player id; the game's server stand-in takes the id after the prefix as the player's sign-in id. Empty while signed out.
+	/// "fbtoken." followed by this install's player id; the game's server stand-in takes the whole token as the player's sign-in token, so the same install is always the same player. Empty while signed out.
 	/// </summary>
 	public static string getAccessToken() {
 		return loggedIn ? TOKEN_PREFIX + PlayerId() : string.Empty;

@@ -1,67 +1,24 @@
 // Stands in for the Google Play billing plug-in (GoogleIAB, GoogleIABManager, GooglePurchase, GoogleSkuInfo): supported, owns nothing, takes no payment.
 using System;
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 using UnityEngine;
 
-[assembly: InternalsVisibleTo("Game.Tests")]
-
 public class GoogleIAB {
-	/// <summary>
-	/// False: every purchase answers purchase failed. Only the tests (Game.Tests) can set it, to make a purchase paid.
-	/// </summary>
-	public static bool PurchasesPaid { get; internal set; }
-
-	static readonly List<GooglePurchase> owned = new List<GooglePurchase>();
-
-	static GoogleIAB() {
-		Player.ResetHooks.Add(() => {
-			PurchasesPaid = false;
-			owned.Clear();
-		});
-	}
-
 	public static void init(string publicKey) {
 		GoogleIABManager.Fire(() => GoogleIABManager.billingSupported());
 	}
 
-	/// <summary>Answers the purchases owned and no product details: the stand-in store has no catalogue.</summary>
+	/// <summary>Answers no purchases owned and no product details: the stand-in store has no catalogue.</summary>
 	public static void queryInventory(string[] skus) {
-		List<GooglePurchase> purchases = new List<GooglePurchase>(owned);
-		GoogleIABManager.Fire(() => GoogleIABManager.queryInventorySucceeded(purchases, new List<GoogleSkuInfo>()));
+		GoogleIABManager.Fire(() => GoogleIABManager.queryInventorySucceeded(new List<GooglePurchase>(), new List<GoogleSkuInfo>()));
 	}
 
 	public static void purchaseProduct(string sku, string developerPayload) {
-		if (!PurchasesPaid) {
-			GoogleIABManager.Fire(() => GoogleIABManager.purchaseFailed("Purchase not paid: " + sku));
-			return;
-		}
-		GooglePurchase purchase = new GooglePurchase();
-		purchase.productId = sku;
-		purchase.developerPayload = developerPayload;
-		purchase.orderId = "test-order-" + Guid.NewGuid().ToString("N");
-		purchase.purchaseToken = Guid.NewGuid().ToString("N");
-		purchase.purchaseTime = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-		purchase.purchaseState = 0;
-		owned.Add(purchase);
-		string purchaseData = MiniJSON.jsonEncode(new Dictionary<string, object> {
-			{ "orderId", purchase.orderId }, { "productId", sku }, { "purchaseTime", purchase.purchaseTime },
-			{ "purchaseState", 0 }, { "developerPayload", developerPayload }, { "purchaseToken", purchase.purchaseToken }
-		});
-		GoogleIABManager.Fire(() => {
-			GoogleIABManager.purchaseCompleteAwaitingVerification(purchaseData, "test-signature");
-			GoogleIABManager.purchaseSucceeded(purchase);
-		});
+		GoogleIABManager.Fire(() => GoogleIABManager.purchaseFailed("Purchase not paid: " + sku));
 	}
 
 	public static void consumeProduct(string sku) {
-		GooglePurchase purchase = owned.Find(p => p.productId == sku);
-		if (purchase == null) {
-			GoogleIABManager.Fire(() => GoogleIABManager.consumePurchaseFailed("Item not owned: " + sku));
-			return;
-		}
-		owned.Remove(purchase);
-		GoogleIABManager.Fire(() => GoogleIABManager.consumePurchaseSucceeded(purchase));
+		GoogleIABManager.Fire(() => GoogleIABManager.consumePurchaseFailed("Item not owned: " + sku));
 	}
 }
 
@@ -89,20 +46,8 @@ public class GoogleIABManager {
 		if (queryInventorySucceededEvent != null) queryInventorySucceededEvent(purchases, skus);
 	}
 
-	internal static void purchaseCompleteAwaitingVerification(string purchaseData, string signature) {
-		if (purchaseCompleteAwaitingVerificationEvent != null) purchaseCompleteAwaitingVerificationEvent(purchaseData, signature);
-	}
-
-	internal static void purchaseSucceeded(GooglePurchase purchase) {
-		if (purchaseSucceededEvent != null) purchaseSucceededEvent(purchase);
-	}
-
 	internal static void purchaseFailed(string error) {
 		if (purchaseFailedEvent != null) purchaseFailedEvent(error);
-	}
-
-	internal static void consumePurchaseSucceeded(GooglePurchase purchase) {
-		if (consumePurchaseSucceededEvent != null) consumePurchaseSucceededEvent(purchase);
 	}
 
 	internal static void consumePurchaseFailed(string error) {

@@ -1,11 +1,7 @@
-// Stands in for the pie-chart mesh component: the pie's filled part is kept as plain state, nothing is drawn.
+// Stands in for the pie-chart mesh component: nothing is drawn, so the pie's filled part is not kept.
 using UnityEngine;
 
 public class PiechartMesh : MonoBehaviour {
-	/// <summary>The filled part of the pie, 0 to 1.</summary>
-	public float value;
-
 	public void UpdatePieChartValue(float value) {
-		this.value = value;
 	}
 }

@@ -6,9 +6,8 @@ public class AutoSpriteBase : MonoBehaviour {
 	bool hidden;
 	public Color Color = Color.white;
 	public float width = 1f, height = 1f;
-	// The sprite's named states (its art), declared by the scene; PlayAnim switches between them.
+	// The sprite's named states (its art), declared by the scene; nothing is drawn, so PlayAnim keeps no current one.
 	public string[] states = new string[0];
-	public string CurrentState { get; private set; }
 
 	void Awake() { UIHooks.EnsureRenderer(this).enabled = !hidden; }
 
@@ -22,9 +21,7 @@ public class AutoSpriteBase : MonoBehaviour {
 	// The state of that name, or null when the sprite has no such state.
 	public string GetAnim(string name) { return Array.IndexOf(states, name) >= 0 ? name : null; }
 
-	public void PlayAnim(string name) {
-		if (GetAnim(name) != null) CurrentState = name;
-	}
+	public void PlayAnim(string name) { }
 
 	public void Hide(bool tf) {
 		hidden = tf;

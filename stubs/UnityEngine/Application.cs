@@ -6,12 +6,11 @@ using System.IO;
 namespace UnityEngine {
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 	public enum ThreadPriority { Low, BelowNormal, Normal, High }
-	public enum KeyCode { None, Escape }
+	public enum KeyCode { Escape }
 
 	public static class Application {
 		public static string loadedLevelName { get; internal set; } = "";
 		public static bool isPlaying { get { return true; } }
-		public static bool isEditor { get { return false; } }
 		public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
 		// The device's connection; a test may take it offline.
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
@@ -37,19 +36,14 @@ namespace UnityEngine {
 		static float _timeScale = 1f;
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
-		public static float unscaledDeltaTime { get; private set; }
-		public static float realtimeSinceStartup { get; private set; }
-		public static int frameCount { get { return Player.frame; } }
 		public static float timeScale { get { return _timeScale; } set { _timeScale = Math.Max(0f, value); } }
 
 		internal static void Advance(float dt) {
-			unscaledDeltaTime = dt;
 			deltaTime = dt * _timeScale;
 			time += deltaTime;
-			realtimeSinceStartup += dt;
 		}
 
-		internal static void Reset() { time = deltaTime = unscaledDeltaTime = realtimeSinceStartup = 0; _timeScale = 1f; }
+		internal static void Reset() { time = deltaTime = 0; _timeScale = 1f; }
 	}
 
 	// The player's commands set the mouse (a touch while pressed) and the back key.
@@ -61,7 +55,6 @@ namespace UnityEngine {
 		public static int touchCount { get { return held ? 1 : 0; } }
 		public static bool GetMouseButton(int button) { return button == 0 && held; }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && held && !wasHeld; }
-		public static bool GetMouseButtonUp(int button) { return button == 0 && !held && wasHeld; }
 		public static bool GetKeyDown(KeyCode key) { return key == KeyCode.Escape && escape; }
 
 		internal static void SetMouse(Vector3 position, bool down) { mouse = position; nextHeld = down; }
@@ -81,9 +74,7 @@ namespace UnityEngine {
 	// The log goes to standard error, so the player's own answers stay readable on standard output.
 	public static class Debug {
 		public static void Log(object message) { Console.Error.WriteLine(message); }
-		public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
 		public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
-		public static void DrawLine(Vector3 a, Vector3 b, Color color) { }
 	}
 
 	public static class Screen {
@@ -93,7 +84,6 @@ namespace UnityEngine {
 
 	public static class SystemInfo {
 		public static string deviceModel { get { return "Stand-in Android device"; } }
-		public static string deviceUniqueIdentifier { get { return "stand-in-device"; } }
 	}
 
 	// Kept in a file in the data folder, as the device keeps them across starts.
@@ -131,16 +121,10 @@ namespace UnityEngine {
 			return sb.ToString();
 		}
 
-		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) {
 			string v;
 			int i;
 			return Values.TryGetValue(key, out v) && int.TryParse(v, out i) ? i : defaultValue;
-		}
-		public static float GetFloat(string key, float defaultValue) {
-			string v;
-			float f;
-			return Values.TryGetValue(key, out v) && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out f) ? f : defaultValue;
 		}
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) {
@@ -148,11 +132,9 @@ namespace UnityEngine {
 			return Values.TryGetValue(key, out v) ? v : defaultValue;
 		}
 		public static void SetInt(string key, int value) { Values[key] = value.ToString(); }
-		public static void SetFloat(string key, float value) { Values[key] = value.ToString("R", System.Globalization.CultureInfo.InvariantCulture); }
 		public static void SetString(string key, string value) { Values[key] = value ?? ""; }
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static void DeleteKey(string key) { Values.Remove(key); }
-		public static void DeleteAll() { Values.Clear(); }
 
 		public static void Save() {
 			if (values == null) return;

@@ -15,11 +15,7 @@ namespace UnityEngine {
 		public string tag = "Untagged";
 		public int layer;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, true) { }
-		public GameObject(string name, params Type[] components) : this(name, true) {
-			foreach (Type t in components) AddComponent(t);
-		}
 		internal GameObject(string name, bool activate) {
 			this.name = name;
 			_transform = new Transform();
@@ -28,20 +24,12 @@ namespace UnityEngine {
 			if (activate && !Player.building) wasActive = true;
 		}
 
-		public GameObject gameObject { get { return this; } }
 		public Transform transform { get { return _transform; } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
-		public Collider collider { get { return GetComponent<Collider>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 
 		public bool activeSelf { get { return activeSelfRaw; } }
 		public bool activeInHierarchy {
 			get { return !destroyed && activeSelfRaw && (_transform.parent == null || _transform.parent.gameObject.activeInHierarchy); }
-		}
-		public bool active {
-			get { return activeInHierarchy; }
-			set { SetActive(value); }
 		}
 
 		public void SetActive(bool value) {
@@ -70,20 +58,13 @@ namespace UnityEngine {
 
 		public Component GetComponent(Type type) { return components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed); }
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-		public Component GetComponent(string type) { return components.FirstOrDefault(c => c.GetType().Name == type && !c.destroyed); }
-		public T[] GetComponents<T>() { return components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray(); }
 
 		public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>(false).FirstOrDefault(); }
-		public Component GetComponentInChildren(Type type) {
-			return _transform.Descendants(false).SelectMany(t => t.gameObject.components).FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
-		}
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) {
 			return _transform.Descendants(includeInactive).SelectMany(t => t.gameObject.components).Where(c => c is T && !c.destroyed).Cast<T>().ToArray();
 		}
 
-		public void SendMessage(string method) { SendMessage(method, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string method, object value) { SendMessage(method, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string method, SendMessageOptions options) { SendMessage(method, null, options); }
 		public void SendMessage(string method, object value, SendMessageOptions options) {
 			bool received = false;
@@ -96,7 +77,5 @@ namespace UnityEngine {
 		public static GameObject FindGameObjectWithTag(string tag) {
 			return Player.objects.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
 		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-		public static GameObject Find(string name) { return Player.objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy); }
 	}
 }

@@ -19,18 +19,9 @@ namespace UnityEngine {
 		}
 		public void StopCoroutine(string method) { Coroutines.Stop(this, c => c.method == method); }
 		public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, c => c.Holds(routine)); }
-		public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, c => c == routine); }
 		public void StopAllCoroutines() { Coroutines.Stop(this, c => true); }
 
 		public void Invoke(string method, float time) { Player.invokes.Add(new Player.Invocation { owner = this, method = method, due = Time.time + time }); }
-		public void InvokeRepeating(string method, float time, float repeatRate) {
-			Player.invokes.Add(new Player.Invocation { owner = this, method = method, due = Time.time + time, repeat = repeatRate });
-		}
-		public void CancelInvoke() { Player.invokes.RemoveAll(i => i.owner == this); }
-		public void CancelInvoke(string method) { Player.invokes.RemoveAll(i => i.owner == this && i.method == method); }
-		public bool IsInvoking(string method) { return Player.invokes.Any(i => i.owner == this && i.method == method); }
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	// Finds and calls a component's messages by name, at any visibility, in the class or its bases.

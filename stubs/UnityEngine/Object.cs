@@ -15,8 +15,6 @@ namespace UnityEngine {
 
 		public virtual string name { get { return _name; } set { _name = value; } }
 
-		public int GetInstanceID() { return id; }
-
 		public static bool operator ==(Object a, Object b) {
 			bool aNull = (object)a == null || a.destroyed, bNull = (object)b == null || b.destroyed;
 			if (aNull || bNull) return aNull && bNull;
@@ -32,10 +30,6 @@ namespace UnityEngine {
 		public static void Destroy(Object o, float delay) {
 			if (o == null) return;
 			Player.QueueDestroy(o, delay);
-		}
-		public static void DestroyImmediate(Object o) {
-			if (o == null) return;
-			Player.DestroyNow(o);
 		}
 		public static void DontDestroyOnLoad(Object o) {
 			GameObject go = o as GameObject ?? (o as Component)?.gameObject;

@@ -1,4 +1,4 @@
-// The engine stand-in's player: the one world of this process, its frames, its scenes, and the typed commands of DESIGN.md.
+// The engine stand-in's player: the one world of this process, its frames, its scenes, and the typed commands the host reads (wait, look, tap, drag, key, pause, resume, gui, type, shot, quit).
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -21,7 +21,6 @@ namespace UnityEngine {
 		static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		static readonly List<(string name, bool additive, AsyncOperation op)> loads = new List<(string, bool, AsyncOperation)>();
 		static readonly ConcurrentQueue<Action> posted = new ConcurrentQueue<Action>();
-		static Thread mainThread = Thread.CurrentThread;
 		static readonly Stopwatch clock = new Stopwatch();
 		static double clockOffset;
 		internal static bool building;
@@ -41,10 +40,9 @@ namespace UnityEngine {
 		internal class Invocation {
 			public MonoBehaviour owner;
 			public string method;
-			public float due, repeat;
+			public float due;
 		}
 
-		public static bool MainThread { get { return Thread.CurrentThread == mainThread; } }
 		public static int FrameCount { get { return frame; } }
 
 		public static void Post(Action action) { posted.Enqueue(action); }
@@ -60,7 +58,6 @@ namespace UnityEngine {
 
 		// Loads a scene at once, as the application's start does.
 		public static void LoadScene(string name) {
-			mainThread = Thread.CurrentThread;
 			if (!clock.IsRunning) clock.Start();
 			Build(name, false);
 		}
@@ -163,7 +160,6 @@ namespace UnityEngine {
 
 		// One frame, as the engine runs it; waits for the real clock to reach the frame's time.
 		public static void Frame() {
-			mainThread = Thread.CurrentThread;
 			if (!clock.IsRunning) clock.Start();
 			double due = (frame + 1) * (double)FrameTime + clockOffset;
 			double wait = due - clock.Elapsed.TotalSeconds;
@@ -183,7 +179,7 @@ namespace UnityEngine {
 			foreach (MonoBehaviour b in Live()) if (!b.destroyed && b.started) Messages.Call(b, "Update", null, false);
 			Coroutines.Resume(false);
 			foreach (Invocation i in invokes.Where(i => i.due <= Time.time).ToList()) {
-				if (i.repeat > 0) i.due += i.repeat; else invokes.Remove(i);
+				invokes.Remove(i);
 				if (!i.owner.destroyed) Messages.Call(i.owner, i.method, null, false);
 			}
 			foreach (MonoBehaviour b in Live()) if (!b.destroyed && b.started) Messages.Call(b, "LateUpdate", null, false);

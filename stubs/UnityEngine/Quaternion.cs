@@ -63,17 +63,5 @@ namespace UnityEngine {
 			Vector3 t = Cross(u, v) * 2f;
 			return v + t * q.w + Cross(u, t);
 		}
-
-		public Vector3 eulerAngles {
-			get {
-				float sx = 2 * (w * x - y * z);
-				float ex = Math.Abs(sx) >= 1 ? (float)Math.CopySign(Math.PI / 2, sx) : (float)Math.Asin(sx);
-				float ey = (float)Math.Atan2(2 * (w * y + x * z), 1 - 2 * (x * x + y * y));
-				float ez = (float)Math.Atan2(2 * (w * z + x * y), 1 - 2 * (x * x + z * z));
-				return new Vector3(Wrap(ex * Mathf.Rad2Deg), Wrap(ey * Mathf.Rad2Deg), Wrap(ez * Mathf.Rad2Deg));
-			}
-		}
-
-		static float Wrap(float a) { return a < 0 ? a + 360f : a; }
 	}
 }

@@ -9,8 +9,6 @@ namespace UnityEngine {
 		public bool enabled { get { return _enabled; } set { _enabled = value; } }
 		public Material sharedMaterial { get { return _materials[0]; } set { _materials[0] = value; } }
 		public Material material { get { return _materials[0]; } set { _materials[0] = value; } }
-		public Material[] materials { get { return _materials; } set { _materials = value; } }
-		public Material[] sharedMaterials { get { return _materials; } set { _materials = value; } }
 
 		// A unit quad at the object's place, scaled as the object.
 		public Bounds bounds { get { Vector3 s = transform.lossyScale; return new Bounds(transform.position, new Vector3(System.Math.Abs(s.x), System.Math.Abs(s.y), System.Math.Abs(s.z))); } }
@@ -18,17 +16,7 @@ namespace UnityEngine {
 
 	public class MeshRenderer : Renderer { }
 
-	public class MeshFilter : Component {
-		public Mesh mesh, sharedMesh;
-	}
-
-	public class Mesh : Object {
-		public Vector3[] vertices = new Vector3[0];
-		public int[] triangles = new int[0];
-		public Vector2[] uv = new Vector2[0];
-		public void Clear() { vertices = new Vector3[0]; triangles = new int[0]; uv = new Vector2[0]; }
-		public void RecalculateBounds() { }
-	}
+	public class Mesh : Object { }
 
 	public class Shader : Object {
 		public static Shader Find(string name) { return new Shader { name = name }; }
@@ -48,15 +36,7 @@ namespace UnityEngine {
 		public Texture GetTexture(string property) { Texture t; return textures.TryGetValue(property, out t) ? t : null; }
 	}
 
-	public class TextMesh : Component {
-		public string text = "";
-		public Color color = Color.white;
-		public Font font;
-	}
-
-	public class Font : Object {
-		public Material material;
-	}
+	public class TextMesh : Component { }
 
 	public abstract class Collider : Component {
 		bool _enabled = true;
@@ -80,7 +60,6 @@ namespace UnityEngine {
 	public class BoxCollider : Collider {
 		public Vector3 center = Vector3.zero;
 		public Vector3 size = Vector3.one;
-		public bool isTrigger;
 
 		public override Bounds bounds {
 			get {
@@ -91,12 +70,9 @@ namespace UnityEngine {
 	}
 
 	public class ParticleSystem : Component {
-		public int particleCount { get; private set; }
-		public bool isPlaying { get; private set; }
-		public void Emit(int count) { particleCount += count; isPlaying = true; }
-		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
-		public void Clear() { particleCount = 0; }
+		public void Emit(int count) { }
+		public void Stop() { }
+		public void Clear() { }
 	}
 
 	public static class Gizmos {
@@ -117,7 +93,7 @@ namespace UnityEngine {
 		bool playing;
 		public AudioClip clip;
 		public float volume = 1f, pitch = 1f;
-		public bool loop, mute, playOnAwake = true;
+		public bool loop, playOnAwake = true;
 
 		public bool isPlaying { get { return playing && pausedAt < 0 && clip != null && (loop || Time.time - startedAt < clip.length); } }
 		public float time {
@@ -127,8 +103,6 @@ namespace UnityEngine {
 
 		public void Play() { playing = true; startedAt = Time.time; pausedAt = -1f; }
 		public void Pause() { if (playing && pausedAt < 0) pausedAt = Time.time; }
-		public void UnPause() { if (pausedAt >= 0) { startedAt += Time.time - pausedAt; pausedAt = -1f; } }
 		public void Stop() { playing = false; pausedAt = -1f; }
-		public void PlayOneShot(AudioClip c) { }
 	}
 }
