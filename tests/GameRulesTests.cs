@@ -192,25 +192,19 @@ public class GameRulesTests : IClassFixture<RulesWorld> {
 	}
 
 	[Fact]
-	public void AClockThatABombOfTheSameDragAlsoBlastsAddsItsTimeOnce() {
-		NewRound();
-		ColorBlock[,] g = Lay((3, 1, 'P'), (3, 2, 'O'), (3, 3, 'T'));
-		float left = Game.countDownTimer.GetTimeRemaining();
-		Drag(g, (3, 1), (3, 2), (3, 3));
-		Assert.InRange(Game.countDownTimer.GetTimeRemaining() - left, 4.4f, 5f);
-	}
-
-	[Fact]
 	public void AClockAddsFiveSecondsAndAMultiplierRaisesTheMultiplier() {
 		NewRound();
-		ColorBlock[,] g = Lay((3, 1, 'P'), (3, 2, 'T'), (3, 3, 'P'));
-		float left = Game.countDownTimer.GetTimeRemaining();
-		Drag(g, (3, 1), (3, 2), (3, 3));
-		Assert.InRange(Game.countDownTimer.GetTimeRemaining() - left, 4.4f, 5f);
+		// Once, also when a bomb of the same drag blasts the clock too.
+		foreach (var laid in new[] { new[] { (3, 1, 'P'), (3, 2, 'T'), (3, 3, 'P') }, new[] { (3, 1, 'P'), (3, 2, 'O'), (3, 3, 'T') } }) {
+			ColorBlock[,] clock = Lay(laid);
+			float left = Game.countDownTimer.GetTimeRemaining();
+			Drag(clock, (3, 1), (3, 2), (3, 3));
+			Assert.InRange(Game.countDownTimer.GetTimeRemaining() - left, 4.4f, 5f);
+		}
 
 		// The raised multiplier counts from the chain that raises it; a multiplier block left
 		// shows the next.
-		g = Lay((3, 1, 'P'), (3, 2, 'M'), (3, 3, 'P'), (0, 0, 'M'));
+		ColorBlock[,] g = Lay((3, 1, 'P'), (3, 2, 'M'), (3, 3, 'P'), (0, 0, 'M'));
 		Assert.Equal("2X", g[0, 0].multiplierText.Text);
 		int score = Score();
 		Drag(g, (3, 1), (3, 2), (3, 3));
