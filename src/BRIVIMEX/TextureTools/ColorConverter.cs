@@ -196,10 +196,8 @@ namespace BRIVIMEX.TextureTools
 
         public static uint ColorDoubleToUint(double doublev)
         {
-            // The double is narrowed to float before scaling, so flooring happens at float
-            // precision; the mapping matches ColorFloatToUint.
-            if ((float)doublev >= 1.0f) return 255;
-            else return (uint)Math.Floor((float)doublev * 256.0f);
+            // The double is narrowed to float first, so the mapping is ColorFloatToUint's.
+            return ColorFloatToUint((float)doublev);
         }
 
         public static byte ColorFloatToByte(float floatv)
