@@ -326,7 +326,8 @@ public class BlocksGrid : MonoBehaviour {
 
 	/// <summary>
 	/// Walks down while the cell below is empty or transparent; for a block at row 2 with rows 3
-	/// and 4 empty and row 5 occupied, it returns 4.
+	/// and 4 empty and row 5 occupied, it returns 4. A transparent block keeps its cell, so a block
+	/// that would rest there stays above it.
 	/// </summary>
 	private int GetRowForResting(int row, int col, int layer, ColorBlock[,,] blockArray) {
 		if (row == ROWS - 1) { // If we're at the bottom of the grid
@@ -337,7 +338,8 @@ public class BlocksGrid : MonoBehaviour {
 				return row;
 			}
 			else {
-				return GetRowForResting(row + 1, col, layer, blockArray);
+				int restingRow = GetRowForResting(row + 1, col, layer, blockArray);
+				return (GetColorBlock(restingRow, col, layer, blockArray) != null) ? row : restingRow;
 			}
 		}
 	}

@@ -83,9 +83,9 @@ public class CameraShaker : MonoBehaviour {
 			Vector3 randomPosition = new Vector3(UnityEngine.Random.Range(-1f, 1f), 0, UnityEngine.Random.Range(-1f, 1f));
 			randomPosition.Normalize(); //we can take any random vector and normalize it to yield a direction with magnitude of 1
 			randomPosition *= startingShakeDistance; //scale with the desired shakeDistance, this yields the desired absoulte position 
-			// The target's x and z come from the scaled direction alone. Only its height comes
-			// from _startPosition, so the camera never moves vertically.
-			randomPosition.y = _startPosition.y;
+			// The target is offset from _startPosition in x and z only (the direction's y is 0),
+			// so the camera never moves vertically.
+			randomPosition += _startPosition;
 		
 			while( passedTime < halfShakeTime)
 			{

@@ -23,6 +23,9 @@ public class EnergyBar : MonoBehaviour {
         Messenger<int>.AddListener("EnergyUsed", OnEnergyUsed);
         Messenger.AddListener("EnergyBought", OnEnergyBought);
         Messenger.AddListener("CutiesPlayerProfileUpdated", OnCutiesPlayerProfileUpdated);
+        // Deactivation stops the countdowns while their flags stay set, so they start again here.
+        if(_countdownIsRunning) StartCoroutine("UpdateCountdownTime");
+        if(_passCountdownIsRunning) StartCoroutine("UpdatePassCountdownTime");
     }
 
     void OnDisable() {
@@ -30,6 +33,8 @@ public class EnergyBar : MonoBehaviour {
         Messenger<int>.RemoveListener("EnergyUsed", OnEnergyUsed);
         Messenger.RemoveListener("EnergyBought", OnEnergyBought);
         Messenger.RemoveListener("CutiesPlayerProfileUpdated", OnCutiesPlayerProfileUpdated);
+        StopCoroutine("UpdateCountdownTime");
+        StopCoroutine("UpdatePassCountdownTime");
     }
 
     void OnDestroy() {

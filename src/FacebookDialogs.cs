@@ -192,15 +192,14 @@ public class FacebookDialogs : MonoBehaviour
 	
 	private void SaveGiftetEnergyForFriend(string facebookId)
 	{
-		// Save facebook ID and time. Used for locking the gift button
-		RegisterGiftedEnergy(facebookId);
-		
 		BribetiaMessage snowMessage = new BribetiaMessage();
 		snowMessage.recipient = facebookId;
 		snowMessage.type = BribetiaMessage.Type.EnergyRequest;
 		BribetiaManager.Current.SendMessage(snowMessage.ToHashtable(), 
 							delegate() 
 							{
+								// Save facebook ID and time once the gift is sent. Used for locking the gift button
+								RegisterGiftedEnergy(facebookId);
 							}, 
 							delegate (BribetiaHTTPError error) 
 							{

@@ -622,7 +622,8 @@ public class GameManager : MonoBehaviour
 	/// Collects the blocks hit by a bomb block into extraBlocksToDestroy; non-bomb blocks add
 	/// nothing. With recursively set, bombs that fall inside a blast are expanded too, and blocks
 	/// already in the list are skipped, which stops two bombs that hit each other from recursing
-	/// forever.
+	/// forever. Only the preview of a selection passes recursively, so only the other calls count the
+	/// bomb in the match stats.
 	/// </summary>
 	private void GetExtraBlocksToDestroyForPowerupBlocks(ColorBlock block, BlockColor blockMatchingColor,  List<ColorBlock> extraBlocksToDestroy, bool recursively)
 	{
@@ -639,7 +640,7 @@ public class GameManager : MonoBehaviour
 			switch(block.blockType)
 			{
 				case BlockType.WildBomb:
-				_currentMatchStat.amountOfHybercubes += 1;
+				if(!recursively) _currentMatchStat.amountOfHybercubes += 1;
 				_wildGuyUsedLastMatch = true;
 				// A wild bomb hits every block of the matching colour anywhere on the grid, not
 				// just its neighbours.
@@ -651,13 +652,13 @@ public class GameManager : MonoBehaviour
 				break;
 				
 				case BlockType.BombCircle:
-				_currentMatchStat.amountOfSmallBombs += 1;
+				if(!recursively) _currentMatchStat.amountOfSmallBombs += 1;
 				rows = new int[] { row - 1, row - 1, row - 1, row, row + 1, row + 1, row + 1, row};
 				cols = new int[] { col - 1, col, col + 1, col + 1, col + 1, col, col - 1, col - 1};
 				break;
 				
 				case BlockType.BombPlus:
-				_currentMatchStat.amountOfCrossBombs += 1;
+				if(!recursively) _currentMatchStat.amountOfCrossBombs += 1;
 				// The row part covers 6 columns and the column part covers 7 rows, so the grid is
 				// assumed to be 7 rows by 6 columns. The bomb's own cell appears twice.
 				rows = new int[] {
@@ -671,19 +672,19 @@ public class GameManager : MonoBehaviour
 				break;
 				
 				case BlockType.BombHorizontal:
-				_currentMatchStat.amountOfLineBombs += 1;
+				if(!recursively) _currentMatchStat.amountOfLineBombs += 1;
 				rows = new int[] {row, row, row, row, row, row};
 				cols = new int[] {0, 1, 2, 3, 4, 5};
 				break;
 				
 				case BlockType.BombVertical:
-				_currentMatchStat.amountOfLineBombs += 1;
+				if(!recursively) _currentMatchStat.amountOfLineBombs += 1;
 				cols = new int[] {col, col, col, col, col, col, col};
 				rows = new int[] {0, 1, 2, 3, 4, 5, 6};
 				break;
 				
 				case BlockType.BombX:
-				_currentMatchStat.amountOfCrossBombs += 1;
+				if(!recursively) _currentMatchStat.amountOfCrossBombs += 1;
 				List<int> cc = new List<int>();
 				List<int> rr = new List<int>();
 				
@@ -1036,7 +1037,9 @@ public class GameManager : MonoBehaviour
 				}
 				
 				// Instead of calculating the score for the individual blocks, calculate the whole.
-				float extraScoreMultiplierPerBlock = Mathf.Pow(scoreableAmountDestroyed - 2f, GameSettingsManager.Current.GetActiveGameSettings().extraScoreMultiplierPerBlock) / (scoreableAmountDestroyed-2);
+				// A chain whose wild guys leave fewer than 3 blocks of its colour takes the factor
+				// of 3, where the formula would divide by zero or less.
+				float extraScoreMultiplierPerBlock = scoreableAmountDestroyed < 3 ? 1f : Mathf.Pow(scoreableAmountDestroyed - 2f, GameSettingsManager.Current.GetActiveGameSettings().extraScoreMultiplierPerBlock) / (scoreableAmountDestroyed-2);
 				float score = 0f;
                 float powerBarScore = 0f;
                 float multiplierBarScore = 0f;

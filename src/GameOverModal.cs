@@ -154,10 +154,11 @@ public class GameOverModal : GameScreen {
             this._havePushedPlayButton = true;
 
             this.TryToShowLevelUpScreen(delegate {
-                // Below the lowest booster level, a replay after levelling up just goes back
-                // instead of opening the booster info.
+                // Below the lowest booster level, a replay after levelling up goes back and
+                // replays instead of opening the booster info.
                 if (AppManager.Current.cutiesPlayerProfile.GetTotalLevel() < GameSettingsManager.Current.GetLowestBoosterLevel()) {
                     GameScreensManager.Current.GoBackInScreens();
+                    GameManager.Current.Replay();
                 }
                 else {
                     MenuManager.Current.ShowBoosterInfoUnlockedScreen(delegate {

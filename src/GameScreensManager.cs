@@ -32,7 +32,7 @@ public class GameScreensManager : MonoBehaviour {
     }
 
     private void Awake() {
-        // Last Awake wins, and OnDestroy clears it, so Current is null between scenes.
+        // Last Awake wins, and OnDestroy clears it while it is still this one.
         _current = this;
 
         this._activeGameScreens = new Stack<GameScreen>();
@@ -41,7 +41,7 @@ public class GameScreensManager : MonoBehaviour {
     }
 
     private void OnDestroy() {
-        _current = null;
+        if (_current == this) _current = null;
     }
 
     /// <summary>

@@ -57,8 +57,8 @@ public class GetReadyCountdown : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Stops tweens on both the text and the go object because scale is animated on the GameObject
-	/// and color on the text.
+	/// Stops tweens on both the texts and the go and times-up objects because scale is animated on
+	/// the GameObject and color on the text.
 	/// </summary>
 	public void AbortCountdowns()
 	{
@@ -67,6 +67,7 @@ public class GetReadyCountdown : MonoBehaviour {
 		EZAnimator.StopAnimations (goText);
 		EZAnimator.StopAnimations (goText.gameObject);
 		EZAnimator.StopAnimations (timesUpText);
+		EZAnimator.StopAnimations (timesUpText.gameObject);
 		
 		StopAllCoroutines ();
 		

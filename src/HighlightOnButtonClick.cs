@@ -25,11 +25,11 @@ public class HighlightOnButtonClick : MonoBehaviour {
 
         if (spriteToHighlight == null) {
             spriteToHighlight = this.gameObject.GetComponent<AutoSpriteBase>();
-            if (spriteToHighlight != null) {
-                // The original color is captured only when the sprite is found here. A sprite
-                // assigned in the Inspector keeps the default Color value.
-                _originalColor = spriteToHighlight.Color;
-            }
+        }
+        if (spriteToHighlight != null) {
+            // The original color is captured whether the sprite is found here or assigned in the
+            // Inspector.
+            _originalColor = spriteToHighlight.Color;
         }
     }
 

@@ -154,8 +154,8 @@ public class InboxMessageListItem : MonoBehaviour
 
 	/// <summary>
 	/// Claims the energy payload, then sends an EnergyAccepted message back to the sender. The
-	/// local energy and cooldown are recorded only after both server calls succeed; either failure
-	/// just hides the activity view.
+	/// energy is added once the claim succeeds, and the cooldown once the reply is sent too; either
+	/// failure also hides the activity view.
 	/// </summary>
 	public void AcceptAndSend()
 	{
@@ -165,6 +165,12 @@ public class InboxMessageListItem : MonoBehaviour
 			BribetiaManager.Current.ClaimMessagePayload(message, delegate
 			{
 				message.claimed = true;
+				float transaction;
+				Currencies.Currency currency;
+				if (TryParseTransaction(out currency, out transaction))
+				{
+					AppManager.Current.cutiesPlayerProfile.TryToAddBoughtEnergy((int)transaction);
+				}
 				BribetiaMessage bribetiaMessage = new BribetiaMessage();
 				bribetiaMessage.recipient = message.sender;
 				bribetiaMessage.type = BribetiaMessage.Type.EnergyAccepted;
@@ -172,12 +178,6 @@ public class InboxMessageListItem : MonoBehaviour
 				{
 					FacebookDialogs.Current.RegisterGiftedEnergy(bribetiaMessage.recipient);
 					CutiesActivityView.Current.HideActivityView();
-					float transaction;
-					Currencies.Currency currency;
-					if (TryParseTransaction(out currency, out transaction))
-					{
-						AppManager.Current.cutiesPlayerProfile.TryToAddBoughtEnergy((int)transaction);
-					}
 					// Only this button is refreshed here; the plain accept button keeps its
 					// earlier state.
 					acceptAndSendButton.controlIsEnabled = !message.claimed;

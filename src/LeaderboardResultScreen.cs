@@ -42,9 +42,8 @@ public class LeaderboardResultScreen : GameScreen
             return;
         }
 
-        // Keyed by week number alone, so the same week number in a later year counts as already
-        // shown.
-        string key = "SHOWN_LEADERBOARD_" + dtAmerica.WeekNumber().ToString();
+        // Keyed by year and week number, like the install week.
+        string key = "SHOWN_LEADERBOARD_" + week;
         int shown = PlayerPrefs.GetInt(key, 0);
         if (debugAlwaysShow || shown == 0)
         {

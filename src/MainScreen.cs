@@ -36,10 +36,17 @@ public class MainScreen : GameScreen
 
     void OnEnable()
     {
-        // Listeners are added on every enable but removed only on destroy.
+        // Listeners are added on every enable and removed on every disable.
         Messenger.AddListener("NotifyLoggedOut", OnNotifyLoggedOut);
         Messenger.AddListener("NotifyLoggedIn", OnNotifyLoggedIn);
         Messenger.AddListener("MessagesRead", OnMessagesRead);
+    }
+
+    void OnDisable()
+    {
+        Messenger.RemoveListener("NotifyLoggedOut", OnNotifyLoggedOut);
+        Messenger.RemoveListener("NotifyLoggedIn", OnNotifyLoggedIn);
+        Messenger.RemoveListener("MessagesRead", OnMessagesRead);
     }
 
     private void OnNotifyLoggedIn()
@@ -49,6 +56,8 @@ public class MainScreen : GameScreen
 
     private void OnNotifyLoggedOut()
     {
+        // The next login's count shows again, even when it equals the last one.
+        _lastKnownUnreadCount = 0;
         UpdateInboxButton();
     }
 
@@ -97,7 +106,7 @@ public class MainScreen : GameScreen
 
     public void updateInboxCount(int count)
     {
-        // The count only pulses when it rises; a lower nonzero count leaves the old text shown.
+        // The count only pulses when it rises; a lower nonzero count is shown without it.
         if (count > _lastKnownUnreadCount)
         {
             if (count > 0)
@@ -106,6 +115,10 @@ public class MainScreen : GameScreen
                 badgeSprite.Hide(false);
                 inboxCount.SetTextAndPulsate(count.ToString(), false);
             }
+        }
+        else if (count > 0)
+        {
+            inboxCount.Text = count.ToString();
         }
         // Zero always hides the badge, whatever the previous count.
         if (count == 0)

@@ -145,7 +145,8 @@ public class MatchStat : IHashable {
         }
 
         if(ht.ContainsKey("timestamp")) {
-            matchStat.timestamp = ht["timestamp"].ToString();
+            // A stat saved before its timestamp was set holds null here.
+            matchStat.timestamp = ht["timestamp"] as string;
         }
 
         if(ht.ContainsKey("matchLengths")) {

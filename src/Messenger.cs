@@ -65,7 +65,10 @@ public static class Messenger
 		Delegate thisEvent;
         // An unknown event name is ignored, while a null name makes TryGetValue throw. If one
         // handler throws, the handlers after it do not run.
-        if (_eventTable.TryGetValue(eventType, out thisEvent))
+        // The table is read under the writers' lock; the handlers run outside it.
+        bool found;
+        lock (_eventTable) { found = _eventTable.TryGetValue(eventType, out thisEvent); }
+        if (found)
         {
             Callback callback = (Callback)thisEvent;
             if (callback != null)
@@ -123,7 +126,10 @@ public static class Messenger<T>
 	public static void Invoke(string eventType, T arg1)
 	{
         Delegate thisEvent;
-        if (_eventTable.TryGetValue(eventType, out thisEvent))
+        // The table is read under the writers' lock; the handlers run outside it.
+        bool found;
+        lock (_eventTable) { found = _eventTable.TryGetValue(eventType, out thisEvent); }
+        if (found)
         {
             Callback<T> callback = (Callback<T>)thisEvent;
             if (callback != null)
@@ -181,7 +187,10 @@ public static class Messenger<T, U>
 	public static void Invoke(string eventType, T arg1, U arg2)
 	{
         Delegate thisEvent;
-        if (_eventTable.TryGetValue(eventType, out thisEvent))
+        // The table is read under the writers' lock; the handlers run outside it.
+        bool found;
+        lock (_eventTable) { found = _eventTable.TryGetValue(eventType, out thisEvent); }
+        if (found)
         {
             Callback<T,U> callback = (Callback<T,U>)thisEvent;
             if (callback != null)

@@ -87,6 +87,8 @@ public class MusicManager : MonoBehaviour {
         _isPlayingTutorialMusic = false;
 		
 		InvokeUtility.RunActionDelayed(() => {
+			// A stop, or another start, within the delay leaves this music unplayed.
+			if (!_isPlayingMenuMusic) return;
 			_audioSource.Stop ();
 			
 			_audioSource = GetRandomMenuAudioSource();
@@ -102,6 +104,7 @@ public class MusicManager : MonoBehaviour {
         _isPlayingTutorialMusic = true;
 		
 		InvokeUtility.RunActionDelayed(() => {
+			if (!_isPlayingTutorialMusic) return;
 			_audioSource.Stop ();
 			
 			_audioSource = GetRandomTutorialAudioSource();
@@ -117,6 +120,7 @@ public class MusicManager : MonoBehaviour {
         _isPlayingTutorialMusic = false;
 		
 		InvokeUtility.RunActionDelayed(() => {
+			if (!_isPlayingGameMusic) return;
 			_audioSource.Stop ();
 		
 			_audioSource = GetRandomGameAudioSource();

@@ -1,7 +1,7 @@
 /*
  * Presents an on/off state by showing one of two buttons. The visible onButton calls TurnOff and
  * offButton calls TurnOn, and each may forward to a named method on another script. A release over
- * either button also toggles turnedOn through the input delegate, and UpdateVisibleButton then
+ * or off either button shows the current state again through the input delegate; UpdateVisibleButton
  * swaps which button and which label text are shown.
  */
 using UnityEngine;
@@ -51,10 +51,11 @@ public class OnOffButton : MonoBehaviour
 	{
 		switch (ptr.evt) 
         {
-        	// Both release events flip the state, so a release off the button counts too.
+        	// Both release events only show the current state again; a tap changes it through
+        	// TurnOn or TurnOff.
         	case POINTER_INFO.INPUT_EVENT.RELEASE_OFF:
             case POINTER_INFO.INPUT_EVENT.RELEASE:
-				SetButtonState (!turnedOn);
+				UpdateVisibleButton ();
 				break;
 			default:
 				break;

@@ -131,6 +131,7 @@ public class ScoreLeaderboard : MonoBehaviour
                 AppManager.Current.cutiesPlayerProfile.UpdateLeaderboardObjects(bribetiaLeaderboardObjects, true);
                 StartCoroutine(UpdateListItemsAndRedraw(listDrawCompletedCallback));
             }, ( error) => {
+                CutiesActivityView.Current.HideActivityView();
                 StartCoroutine(UpdateListItemsAndRedraw(listDrawCompletedCallback));
             });
         }else{

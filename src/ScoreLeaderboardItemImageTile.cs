@@ -16,6 +16,7 @@ public class ScoreLeaderboardItemImageTile : MonoBehaviour
     private Mesh _mesh;
     private int _imageWidthInPixels = 50;
     private int _imageHeightInPixels = 50;
+    private Material _scoreImageMat;
     
     public void UpdateTileWithImageFromCache(string userId){
         Texture2D texture = GetCachedImage(userId);
@@ -29,13 +30,18 @@ public class ScoreLeaderboardItemImageTile : MonoBehaviour
     }
            
     void UpdateImage(Texture2D tex){
-        // A new material is created on every update.
+        // A new material is created on every update; the previous one and its picture are released.
+        if (_scoreImageMat != null) {
+            Destroy(_scoreImageMat.mainTexture);
+            Destroy(_scoreImageMat);
+        }
         Material scoreImageMat = new Material(shaderToUse);
+        _scoreImageMat = scoreImageMat;
         scoreImageMat.SetTexture("_MainTex", tex);
         facebookImage.SetMaterial(scoreImageMat);
-        // Sets UVs from pixel coordinates across the 50x50 texture, so the right and bottom edges
-        // are at 49.
-        facebookImage.SetUVsFromPixelCoords(new Rect( 0, 0, _imageWidthInPixels-1, _imageHeightInPixels-1));
+        // Sets UVs from pixel coordinates across the whole texture as loaded, so for a 50x50
+        // picture the right and bottom edges are at 49.
+        facebookImage.SetUVsFromPixelCoords(new Rect( 0, 0, tex.width-1, tex.height-1));
         facebookImage.Hide(false);
         fallbackImage.Hide(true);
     }

@@ -116,7 +116,7 @@ public class SettingsScreen : GameScreen {
 
 
         // Register for notifications on iPhone
-        BribetiaPushNotificationsManager.Current.RegisterForRemotePushNotifications(P31RemoteNotificationType.Sound);
+        BribetiaPushNotificationsManager.Current.RegisterForRemotePushNotifications(P31RemoteNotificationType.Alert | P31RemoteNotificationType.Badge | P31RemoteNotificationType.Sound);
 
 
         // Set button states

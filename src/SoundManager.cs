@@ -257,6 +257,10 @@ public class SoundManager : MonoBehaviour
 					break;
 				}
 			}
+			// The first match is the clip Play uses.
+			if (clipToStop != null) {
+				break;
+			}
 		}
 
 		foreach(AudioSlot audioSlot in _audioSlots) {

@@ -148,10 +148,11 @@ public static class CRSpline
 			
 			tCur += partLengths[currPt];
 			++currPt;
-			// Stops at the last section even if no segment matched t. The clamp below then keeps u
-			// between 0 and 1.
+			// Stops at the last section even if no segment matched t, stepping back onto it. The
+			// clamp below then keeps u between 0 and 1.
 			if(currPt >= numSections+1)
 			{
+				--currPt;
 				break;
 			}
 		}

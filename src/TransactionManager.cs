@@ -62,11 +62,6 @@ public class TransactionManager : MonoBehaviour {
 			foreach (object stat in stats) {
 				Hashtable statHt = stat as Hashtable;
 				if (statHt != null) {
-					// A stat saved without a timestamp comes back with a null value, which
-					// MatchStat.CreateFromHashtable cannot read.
-					if (statHt.ContainsKey("timestamp") && statHt["timestamp"] == null) {
-						statHt.Remove("timestamp");
-					}
 					_matchStats.Add(MatchStat.CreateFromHashtable(statHt));
 				}
 			}

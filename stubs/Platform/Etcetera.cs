@@ -3,8 +3,11 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
+[Flags]
 public enum P31RemoteNotificationType {
-	Sound
+	Alert = 1,
+	Badge = 2,
+	Sound = 4
 }
 
 public class EtceteraBinding {

@@ -85,6 +85,7 @@ namespace BRIVIMEX.TextureTools.Workers
             // Mip level 1 of the 8× texture is half its size, which is the 4× target. The mip
             // chain is built by Apply.
             colors = tx.GetPixels(1);
+            UnityEngine.Object.Destroy(tx);
             tx = null;
 
             output.SetPixels(colors);

@@ -68,6 +68,7 @@ namespace BRIVIMEX.TextureTools.Workers
             updateColor = new Stack<Float4Color>();
 
             bigbuffer = ColorConverter.ColorArrayToFloat4ColorArray(tx.GetPixels());
+            if (tx != target) UnityEngine.Object.Destroy(tx);
         }
 
         public override bool Update()
@@ -103,6 +104,7 @@ namespace BRIVIMEX.TextureTools.Workers
             // Fills found in this pass are applied only after the scan, so each pass grows by
             // exactly one pixel ring, and pixels filled in this pass do not feed their neighbours
             // until the next pass.
+            bool grew = updatePos.Count > 0;
             while (updatePos.Count > 0)
             {
                 Float4Color CC = updateColor.Pop();
@@ -118,10 +120,10 @@ namespace BRIVIMEX.TextureTools.Workers
                 }
             }
 
-            // Finishes when no unfilled pixels remain. If no opaque pixel exists, nothing is ever
-            // pushed, and pixelsLeft never reaches zero.
+            // Finishes when no unfilled pixels remain, or when a pass fills nothing, as when no
+            // opaque pixel exists: every later pass would fill nothing either.
             progress = 1.0f - (pixelsLeft / ((float)imgWidthC * (float)imgHeightC));
-            return (pixelsLeft == 0);
+            return (pixelsLeft == 0 || !grew);
         }
 
         public override Texture2D End()
@@ -157,6 +159,7 @@ namespace BRIVIMEX.TextureTools.Workers
                 tx.Apply();
                 output.SetPixels(tx.GetPixels(0, 0, imgWidth, imgHeight));
                 output.Apply();
+                UnityEngine.Object.Destroy(tx);
             }
             else
             {
