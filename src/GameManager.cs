@@ -622,8 +622,8 @@ public class GameManager : MonoBehaviour
 	/// Collects the blocks hit by a bomb block into extraBlocksToDestroy; non-bomb blocks add
 	/// nothing. With recursively set, bombs that fall inside a blast are expanded too, and blocks
 	/// already in the list are skipped, which stops two bombs that hit each other from recursing
-	/// forever. Only the preview of a selection passes recursively, so only the other calls count the
-	/// bomb in the match stats.
+	/// forever. A bomb counts in the match stats only as it goes off: not in the preview of a
+	/// selection, which passes recursively, nor when its own blast reaches it again.
 	/// </summary>
 	private void GetExtraBlocksToDestroyForPowerupBlocks(ColorBlock block, BlockColor blockMatchingColor,  List<ColorBlock> extraBlocksToDestroy, bool recursively)
 	{
@@ -631,6 +631,7 @@ public class GameManager : MonoBehaviour
 		int[] cols = new int[0];
 		
 		RowColLayer rowColLayer = blocksGrid.GetColorBlockPosition(block);
+		bool countInStats = !recursively && !block.Destroyed && !block.Despawned;
 		
 		if(ColorBlockUtility.IsBombPowerupBlock(block.blockType))
 		{
@@ -640,7 +641,7 @@ public class GameManager : MonoBehaviour
 			switch(block.blockType)
 			{
 				case BlockType.WildBomb:
-				if(!recursively) _currentMatchStat.amountOfHybercubes += 1;
+				if(countInStats) _currentMatchStat.amountOfHybercubes += 1;
 				_wildGuyUsedLastMatch = true;
 				// A wild bomb hits every block of the matching colour anywhere on the grid, not
 				// just its neighbours.
@@ -652,13 +653,13 @@ public class GameManager : MonoBehaviour
 				break;
 				
 				case BlockType.BombCircle:
-				if(!recursively) _currentMatchStat.amountOfSmallBombs += 1;
+				if(countInStats) _currentMatchStat.amountOfSmallBombs += 1;
 				rows = new int[] { row - 1, row - 1, row - 1, row, row + 1, row + 1, row + 1, row};
 				cols = new int[] { col - 1, col, col + 1, col + 1, col + 1, col, col - 1, col - 1};
 				break;
 				
 				case BlockType.BombPlus:
-				if(!recursively) _currentMatchStat.amountOfCrossBombs += 1;
+				if(countInStats) _currentMatchStat.amountOfCrossBombs += 1;
 				// The row part covers 6 columns and the column part covers 7 rows, so the grid is
 				// assumed to be 7 rows by 6 columns. The bomb's own cell appears twice.
 				rows = new int[] {
@@ -672,19 +673,19 @@ public class GameManager : MonoBehaviour
 				break;
 				
 				case BlockType.BombHorizontal:
-				if(!recursively) _currentMatchStat.amountOfLineBombs += 1;
+				if(countInStats) _currentMatchStat.amountOfLineBombs += 1;
 				rows = new int[] {row, row, row, row, row, row};
 				cols = new int[] {0, 1, 2, 3, 4, 5};
 				break;
 				
 				case BlockType.BombVertical:
-				if(!recursively) _currentMatchStat.amountOfLineBombs += 1;
+				if(countInStats) _currentMatchStat.amountOfLineBombs += 1;
 				cols = new int[] {col, col, col, col, col, col, col};
 				rows = new int[] {0, 1, 2, 3, 4, 5, 6};
 				break;
 				
 				case BlockType.BombX:
-				if(!recursively) _currentMatchStat.amountOfCrossBombs += 1;
+				if(countInStats) _currentMatchStat.amountOfCrossBombs += 1;
 				List<int> cc = new List<int>();
 				List<int> rr = new List<int>();
 				

@@ -29,6 +29,20 @@ public class FoundationTests : IDisposable {
 	}
 
 	[Fact]
+	public void ASplineAtConstantSpeedEndsOnItsLastSectionsEnd() {
+		Vector3[] pts = { new Vector3(-1f, 0f, 0f), Vector3.zero, new Vector3(1f, 0f, 0f), new Vector3(2f, 0f, 0f), new Vector3(3f, 0f, 0f) };
+		Assert.Equal(new Vector3(2f, 0f, 0f), CRSpline.InterpConstantSpeed(pts, 1f));
+	}
+
+	[Fact]
+	public void AMatchStatSavedBeforeItsTimestampLoadsBack() {
+		MatchStat stat = MatchStat.CreateEmpty();
+		stat.finalScore = 120;
+		MatchStat loaded = MatchStat.CreateFromHashtable(stat.GetHashtable());
+		Assert.Equal((120, null), (loaded.finalScore, loaded.timestamp));
+	}
+
+	[Fact]
 	public void WeeksAcrossTheYearsEnd() {
 		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 		// Thursday 1 January 2026 lies before the first full week starting on a Monday.

@@ -49,6 +49,11 @@ public class GamePlayTests {
 			Assert.Equal(42, Round.Grid.AllColorBlocks.Count);
 			// Every block's glow or drop shadow sits on the block.
 			Assert.All(Round.Grid.AllColorBlocks, b => Assert.True(Vector3.Distance(Flat(b.glowSprite.transform.position), Flat(b.transform.position)) < 0.1f, b + " glow at " + b.glowSprite.transform.position + ", block at " + b.transform.position));
+			// A shake moves the camera about its place.
+			Vector3 at = Camera.main.transform.position;
+			Object.FindObjectOfType<CameraShaker>().ShakeIt();
+			w.Wait(0.15f);
+			Assert.True(Vector3.Distance(Camera.main.transform.position, at) <= 1.01f, "the camera left its place");
 			// The score popup fades and goes.
 			w.Wait(1.5f);
 			Assert.DoesNotContain(w.Look(), line => Round.IsTextNear(line, score.ToString(), end));
@@ -226,6 +231,30 @@ public class GamePlayTests {
 			w.Tap("GameOverMenuButton");
 			Assert.True(w.WaitToSee("button PlayButton", 3));
 			Assert.True(w.WaitForLabel("WeekScore", score.ToString(), 5), "the leaderboard has no score");
+		}
+	}
+
+	[Fact]
+	public void ReplayTappedBeforeTheLevelUpBelowTheBoostersLevelStartsTheRoundAfterIt() {
+		using (GameWorld w = new GameWorld()) {
+			// A short round that levels the player up (see above), with every booster at level 10.
+			w.Config(c => {
+				c["gameSessionLength"] = 4;
+				c["experienceConfigs"]["experienceConfig0"]["aValue"] = 20;
+				c["experienceConfigs"]["experienceConfig0"]["bValue"] = 0;
+				foreach (string booster in new[] { "boosterExtraTime", "boosterFinalBang", "boosterStartWithBombs", "boosterStartWithMultiplier", "boosterLongerMatch", "boosterExplodeColorAtEnd" }) {
+					c[booster]["levelRequirement"] = 10;
+				}
+			});
+			w.Start();
+			Round.Play(w);
+			Assert.True(w.WaitToSee("button ReplayButton", 10), "no game over");
+			w.Wait(0.4f);
+			w.Tap("ReplayButton");
+			Assert.True(w.WaitToSee("button LevelUpBackButton", 3), "no level up");
+			w.Wait(0.4f);
+			w.Tap("LevelUpBackButton");
+			Assert.True(w.WaitToSee("text \"GET READY\"", 5), "no new round");
 		}
 	}
 

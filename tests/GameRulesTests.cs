@@ -46,7 +46,7 @@ public class GameRulesTests : IClassFixture<RulesWorld> {
 
 	// Lays the grid out: rows of red and yellow, then green and blue, and at the cells given a purple
 	// block of a kind: P plain, W wild guy, T clock, M multiplier, O round bomb, H row bomb, V column
-	// bomb, X diagonal bomb, C cross bomb.
+	// bomb, X diagonal bomb, C cross bomb; or at Z a transparent block.
 	ColorBlock[,] Lay(params (int row, int col, char kind)[] cells) {
 		Round.WaitStill(w);
 		ColorBlockSpawnInfo[] spawn = new ColorBlockSpawnInfo[BlocksGrid.ROWS * BlocksGrid.COLUMNS];
@@ -56,7 +56,7 @@ public class GameRulesTests : IClassFixture<RulesWorld> {
 		}
 		foreach (var cell in cells) {
 			int i = cell.row * BlocksGrid.COLUMNS + cell.col;
-			spawn[i].blockColor = BlockColor.Purple;
+			spawn[i].blockColor = cell.kind == 'Z' ? BlockColor.Transparent : BlockColor.Purple;
 			spawn[i].blockType = Kind(cell.kind);
 			spawn[i].currentMultiplier = Game.GlobalScoreMultiplier + 1;
 		}
@@ -88,6 +88,11 @@ public class GameRulesTests : IClassFixture<RulesWorld> {
 
 	void Drag(ColorBlock[,] grid, params (int row, int col)[] cells) {
 		Round.Drag(w, cells.Select(c => grid[c.row, c.col]));
+	}
+
+	static int BombsInStats() {
+		MatchStat s = (MatchStat)typeof(GameManager).GetField("_currentMatchStat", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Game);
+		return s.amountOfSmallBombs + s.amountOfLineBombs + s.amountOfCrossBombs + s.amountOfHybercubes;
 	}
 
 	int Score() {
@@ -148,6 +153,12 @@ public class GameRulesTests : IClassFixture<RulesWorld> {
 		g = Lay((2, 4, 'P'), (2, 5, 'P'));
 		Game.CheckGridAndFixToValid();
 		Assert.Equal((BlockColor.Purple, BlockColor.Green), (g[3, 5].blockColor, g[3, 2].blockColor));
+
+		// A transparent block keeps its cell when the grid refills; the block above it stays.
+		g = Lay((6, 0, 'Z'), (3, 1, 'P'), (3, 2, 'P'), (3, 3, 'P'));
+		Drag(g, (3, 1), (3, 2), (3, 3));
+		Round.WaitStill(w);
+		Assert.Equal((g[6, 0], g[5, 0]), (Round.Grid.GetColorBlock(6, 0, 0), Round.Grid.GetColorBlock(5, 0, 0)));
 	}
 
 	[Fact]
@@ -158,7 +169,9 @@ public class GameRulesTests : IClassFixture<RulesWorld> {
 			(20, new[] { (3, 1), (3, 2), (3, 3) }, new[] { (3, 1, 'P'), (3, 2, 'P'), (3, 3, 'P') }),
 			(10, new[] { (3, 1), (3, 2), (3, 3) }, new[] { (3, 1, 'P'), (3, 2, 'P'), (3, 3, 'P'), (3, 4, 'P') }),
 			(50, new[] { (3, 0), (3, 1), (3, 2), (3, 3), (3, 4) }, Enumerable.Range(0, 6).Select(c => (3, c, 'P')).ToArray()),
-			(55, new[] { (2, 1), (2, 2), (2, 3), (2, 4) }, new[] { (2, 1, 'P'), (2, 2, 'P'), (2, 3, 'P'), (2, 4, 'P') })
+			(55, new[] { (2, 1), (2, 2), (2, 3), (2, 4) }, new[] { (2, 1, 'P'), (2, 2, 'P'), (2, 3, 'P'), (2, 4, 'P') }),
+			// a wild guy between the only two of its colour, scored as three
+			(20, new[] { (3, 1), (3, 2), (3, 3) }, new[] { (3, 1, 'P'), (3, 2, 'W'), (3, 3, 'P') })
 		};
 		foreach (var chain in chains) {
 			ColorBlock[,] g = Lay(chain.laid);
@@ -186,8 +199,11 @@ public class GameRulesTests : IClassFixture<RulesWorld> {
 		};
 		foreach (var bomb in bombs) {
 			ColorBlock[,] g = Lay((3, 1, 'P'), (3, 2, bomb.kind), (3, 3, 'P'), (0, 0, 'P'), (6, 5, 'P'));
+			int before = BombsInStats();
 			Drag(g, (3, 1), (3, 2), (3, 3));
 			Assert.Equal(bomb.cleared, Gone(g));
+			// Once in the round's stats, however often the drag showed its blast.
+			Assert.Equal(before + 1, BombsInStats());
 		}
 	}
 

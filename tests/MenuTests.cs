@@ -77,6 +77,13 @@ public class MenuTests : IDisposable {
 		Assert.True(world.WaitToSee("button LoginButton", 3));
 		Assert.False(BribetiaManager.Current.IsLoggedIn);
 		Assert.False(world.Sees("Row"));
+
+		// Signed in again, and the leaderboard's request fails: the busy overlay goes all the same.
+		world.Tap("LoginButton");
+		Assert.True(world.WaitFor(() => BribetiaManager.Current.IsLoggedIn, 5));
+		world.Server.Stop();
+		world.Wait(2f);
+		Assert.NotEqual(new Vector3(0f, 0f, CutiesActivityView.Current.zIndex), CutiesActivityView.Current.transform.position);
 	}
 
 	[Fact]
@@ -224,6 +231,11 @@ public class MenuTests : IDisposable {
 		Tap("SoundButton");
 		Assert.Equal(("MUSIC OFF", "SOUND OFF"), (world.Label("MusicLabel"), world.Label("SoundLabel")));
 		Assert.False(MusicManager.Current.IsMusicEnabled || SoundManager.Current.IsSoundEnabled);
+		// A finger let go off a switch changes nothing; a tapped button's picture is as before.
+		OnOffButton music = UnityEngine.Object.FindObjectsOfType<OnOffButton>().Single(b => b.name == "MusicToggle");
+		typeof(OnOffButton).GetMethod("InputDelegate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(music, new object[] { new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.RELEASE_OFF } });
+		Assert.Equal("MUSIC OFF", world.Label("MusicLabel"));
+		Assert.Equal(Color.white, UnityEngine.Object.FindObjectsOfType<UIActionBtn>().Single(b => b.name == "SettingsButton").GetComponent<PackedSprite>().Color);
 
 		world.Restart();
 		Tap("SettingsButton");
@@ -284,6 +296,13 @@ public class MenuTests : IDisposable {
 		world.Restart();
 		Assert.True(world.WaitForLabel("MoreInLabel", "MORE IN", 2));
 		Assert.True(world.WaitForLabel("ExtraEnergyText", "+1 EXTRA ENERGY", 4));
+		// The countdown goes on after the bar's object is switched off and on.
+		EnergyBar bar = UnityEngine.Object.FindObjectOfType<EnergyBar>();
+		bar.gameObject.SetActive(false);
+		world.Wait(0.1f);
+		bar.gameObject.SetActive(true);
+		bar.nextEnergyInTime.Text = "";
+		Assert.True(world.WaitFor(() => bar.nextEnergyInTime.Text != "", 1.5f), "the countdown stopped");
 		Assert.True(world.WaitForLabel("ExtraEnergyText", "+2 EXTRA ENERGY", 4));
 		Assert.True(world.WaitFor(() => world.Label("MoreInLabel") == null, 2));
 	}

@@ -88,6 +88,10 @@ public class TextureLibraryTests {
 		Near(1f, 0.5f, 0f, filled);
 		Assert.Equal(0f, filled.a);
 		Assert.Equal(1f, result.GetPixels(2, 2, 1, 1)[0].a);
+		// With no pixel to grow from, the job ends and keeps the image as it was.
+		System.Threading.Tasks.Task<Texture2D> empty = System.Threading.Tasks.Task.Run(() => new SolidifyTextureWorker().ExecuteImmediate(Flat(4, 4, Color.clear), new TextureInfo(4, 4)));
+		Assert.True(empty.Wait(5000), "solidifying a transparent image does not end");
+		AllNear(Color.clear, empty.Result);
 	}
 
 	[Fact]
