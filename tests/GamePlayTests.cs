@@ -119,7 +119,7 @@ public class GamePlayTests {
 		using (GameWorld w = new GameWorld()) {
 			w.Config(c => {
 				c["gameSessionLength"] = 4;
-				foreach (string booster in new[] { "boosterExtraTime", "boosterFinalBang", "boosterStartWithBombs", "boosterStartWithMultiplier", "boosterLongerMatch", "boosterExplodeColorAtEnd" }) {
+				foreach (string booster in Boosters) {
 					c[booster]["levelRequirement"] = 1;
 					c[booster]["cost"] = 100;
 				}
@@ -176,12 +176,7 @@ public class GamePlayTests {
 	[Fact]
 	public void TimesUpRegistersTheRoundGivesItsRewardsAndTheLeaderboardShowsTheScore() {
 		using (GameWorld w = new GameWorld()) {
-			// A short round; level 1 needs 20 XP, so the round's 55 and more level the player up.
-			w.Config(c => {
-				c["gameSessionLength"] = 4;
-				c["experienceConfigs"]["experienceConfig0"]["aValue"] = 20;
-				c["experienceConfigs"]["experienceConfig0"]["bValue"] = 0;
-			});
+			w.Config(ShortRoundThatLevelsUp);
 			w.Start();
 			w.SignIn();
 			int coins = Profile.GetTotalCoins();
@@ -237,12 +232,10 @@ public class GamePlayTests {
 	[Fact]
 	public void ReplayTappedBeforeTheLevelUpBelowTheBoostersLevelStartsTheRoundAfterIt() {
 		using (GameWorld w = new GameWorld()) {
-			// A short round that levels the player up (see above), with every booster at level 10.
+			// Every booster at level 10.
 			w.Config(c => {
-				c["gameSessionLength"] = 4;
-				c["experienceConfigs"]["experienceConfig0"]["aValue"] = 20;
-				c["experienceConfigs"]["experienceConfig0"]["bValue"] = 0;
-				foreach (string booster in new[] { "boosterExtraTime", "boosterFinalBang", "boosterStartWithBombs", "boosterStartWithMultiplier", "boosterLongerMatch", "boosterExplodeColorAtEnd" }) {
+				ShortRoundThatLevelsUp(c);
+				foreach (string booster in Boosters) {
 					c[booster]["levelRequirement"] = 10;
 				}
 			});
@@ -256,6 +249,16 @@ public class GamePlayTests {
 			w.Tap("LevelUpBackButton");
 			Assert.True(w.WaitToSee("text \"GET READY\"", 5), "no new round");
 		}
+	}
+
+	// The boosters' names in the settings.
+	static readonly string[] Boosters = { "boosterExtraTime", "boosterFinalBang", "boosterStartWithBombs", "boosterStartWithMultiplier", "boosterLongerMatch", "boosterExplodeColorAtEnd" };
+
+	// A short round; level 1 needs 20 XP, so the round's 55 and more level the player up.
+	static void ShortRoundThatLevelsUp(JObject c) {
+		c["gameSessionLength"] = 4;
+		c["experienceConfigs"]["experienceConfig0"]["aValue"] = 20;
+		c["experienceConfigs"]["experienceConfig0"]["bValue"] = 0;
 	}
 
 	// From the main menu's play button to the booster screen, past the modal of a newly unlocked booster.
