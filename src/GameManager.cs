@@ -813,8 +813,7 @@ public class GameManager : MonoBehaviour
 			}
 			
 			// ADD THE DESTROYED BLOCK INFO HERE:
-			DestroyedBlockInfo destroyedBlockInfo;
-			destroyedBlockInfo = new DestroyedBlockInfo();
+			DestroyedBlockInfo destroyedBlockInfo = new DestroyedBlockInfo();
 			destroyedBlockInfo.blockColor = block.blockColor;
 			destroyedBlockInfo.blockType = block.blockType;
 			destroyedBlockInfo.destroyedBy = destroyedBy;
@@ -850,7 +849,7 @@ public class GameManager : MonoBehaviour
 	private void DestroySelectedBlocksCR(BlockColor blockMatchingColor) {
 		HashSet<BlockType> blockTypesDestroyed = new HashSet<BlockType>();
 		for (int i = 0; i < _selectedBlocks.Count; i++) {
-			ColorBlock block = _selectedBlocks[i] as ColorBlock;
+			ColorBlock block = _selectedBlocks[i];
 			if (block != null) {
 				blockTypesDestroyed.Add(block.blockType);
 				DestroyBlocksCR (block, DestroyedBy.Match, blockMatchingColor);
@@ -909,7 +908,7 @@ public class GameManager : MonoBehaviour
 	
 	private void UnselectSelectedBlocksUpUntil(ColorBlock stopAtBlock)  {
 		for (int i = _selectedBlocks.Count-1; i >= 0; i--) {
-			ColorBlock block = _selectedBlocks[i] as ColorBlock;
+			ColorBlock block = _selectedBlocks[i];
 			if (block != stopAtBlock) {
 				block.UnselectedState();
 				_selectedBlocks.RemoveAt(i);
