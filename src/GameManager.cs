@@ -1090,8 +1090,8 @@ public class GameManager : MonoBehaviour
 				_currentMatchStat.UpdateSingleMoveHighestAmountOfDestroyedBlocks(amountDestroyed);
 				
 				_score += Mathf.FloorToInt(scoreToBeAdded);
-				string scoreTest = CustomStringFormatter.FormatNumbersWithComma (Mathf.FloorToInt(scoreToBeAdded));
-				ShowScoreCombatText(scoreTest, showScoreAtPosition, ColorBlockUtility.GetBlockColorAsRealColor (blockMatchingColor) );
+				string scoreText = CustomStringFormatter.FormatNumbersWithComma (Mathf.FloorToInt(scoreToBeAdded));
+				ShowScoreCombatText(scoreText, showScoreAtPosition, ColorBlockUtility.GetBlockColorAsRealColor (blockMatchingColor) );
 				if(wasPerfectMatch) {
 					ShowScoreCombatText(LocalizationManager.Current.COMBAT_TEXT_PERFECT_TEXT, showScoreAtPosition + Vector3.down * 0.25f, ColorBlockUtility.GetBlockColorAsRealColor (blockMatchingColor) );
 				}
