@@ -66,7 +66,7 @@ public class GameManager : MonoBehaviour
 	private Color _fullBackgroundColor = new Color(0.5f, 0.5f, 0.5f, 1f);
 	
 	private bool _lockMatching = false;
-	private bool _selectingLetters = false;
+	private bool _selectingBlocks = false;
 	private bool _gameIsPaused = false;
 	public bool GameIsPaused {
 		get {
@@ -173,7 +173,7 @@ public class GameManager : MonoBehaviour
 		_scoreMultiplier = 1f;
 		_selectedBlocks.Clear ();
 		_blocksSelectedByOtherBlocks.Clear ();
-		_selectingLetters = false;
+		_selectingBlocks = false;
         _wildGuyUsedLastMatch = false;
 		
 		scoreLabel.Text = StringFormatter.GetThousandFormattedText(_score);
@@ -1365,10 +1365,10 @@ public class GameManager : MonoBehaviour
 			
 			if(Input.GetMouseButtonDown(0)) {
 				UnselectSelectedBlocks (false);
-				_selectingLetters = true;
+				_selectingBlocks = true;
 			}
 			
-			if(_selectingLetters && Input.GetMouseButton(0)) {
+			if(_selectingBlocks && Input.GetMouseButton(0)) {
 				
 				Vector3 mousePos = Camera.main.ScreenToWorldPoint (Input.mousePosition);
 				foreach (ColorBlock block in blocksGrid.AllColorBlocks) {
@@ -1405,8 +1405,8 @@ public class GameManager : MonoBehaviour
 						break;
 					}
 				}
-	    	} else if(_selectingLetters) {
-				_selectingLetters = false;
+	    	} else if(_selectingBlocks) {
+				_selectingBlocks = false;
 				MakeMatchAttempt (false);
 			}
         }
