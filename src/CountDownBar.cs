@@ -77,8 +77,7 @@ public class CountDownBar : MonoBehaviour {
     IEnumerator UpdateTime() {
         while(true) {
             DateTime today = DateTime.UtcNow;
-            // GetLastDateOfWeek returns the next date with this weekday, so the second argument is
-            // the week's last day despite its name.
+            // GetLastDateOfWeek returns the next date with this weekday, the week's last day.
             DateTime lastDayOfWeek = GetLastDateOfWeek(today, DayOfWeek.Sunday);
             lastDayOfWeek = lastDayOfWeek.AddHours(23);
             lastDayOfWeek = lastDayOfWeek.AddMinutes(59);
@@ -99,13 +98,13 @@ public class CountDownBar : MonoBehaviour {
         }
     }
 
-    public DateTime GetLastDateOfWeek(DateTime dayInWeek, DayOfWeek firstDay) {
-        DateTime firstDayInWeek = dayInWeek.Date;
+    public DateTime GetLastDateOfWeek(DateTime dayInWeek, DayOfWeek lastDay) {
+        DateTime lastDayInWeek = dayInWeek.Date;
         // Walks forward at most six days; the input's time of day is dropped first.
-        while(firstDayInWeek.DayOfWeek != firstDay)
-            firstDayInWeek = firstDayInWeek.AddDays(1);
+        while(lastDayInWeek.DayOfWeek != lastDay)
+            lastDayInWeek = lastDayInWeek.AddDays(1);
 
-        return firstDayInWeek;
+        return lastDayInWeek;
     }
 
     void OnDestroy() {
