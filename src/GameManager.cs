@@ -493,15 +493,15 @@ public class GameManager : MonoBehaviour
 			fourthPos[0] = UnityEngine.Random.Range(0, blocksGrid.Rows - 2);
 			fourthPos[1] = UnityEngine.Random.Range(0, blocksGrid.Columns - 2);
 			
-			ColorBlock fourthColor = blocksGrid.GetColorBlock(fourthPos[0], fourthPos[1], 0);
+			ColorBlock fourthBlock = blocksGrid.GetColorBlock(fourthPos[0], fourthPos[1], 0);
 			
 			ModifyWithRandomDirection(fourthPos);
 			ColorBlock firstBlock = blocksGrid.GetColorBlock(fourthPos[0], fourthPos[1], 0);
 			ModifyWithRandomDirection(fourthPos);
 			ColorBlock secondBlock = blocksGrid.GetColorBlock(fourthPos[0], fourthPos[1], 0);
 			
-			firstBlock.ChangeBlockColor(fourthColor.blockColor);
-			secondBlock.ChangeBlockColor(fourthColor.blockColor);
+			firstBlock.ChangeBlockColor(fourthBlock.blockColor);
+			secondBlock.ChangeBlockColor(fourthBlock.blockColor);
 		}
 	}
 	
