@@ -41,11 +41,11 @@ public class PurchaseScrollListItem : MonoBehaviour
 		_screen = screen;
 		hideInGameCoin(false);
 		hideMoney(true);
-		string thousandFormattedText = StringFormatter.GetThousandFormattedText(item.cost);
-		inGameCoinCost.Text = thousandFormattedText;
-		float num = 0.015f;
+		string costText = StringFormatter.GetThousandFormattedText(item.cost);
+		inGameCoinCost.Text = costText;
+		float iconSpacing = 0.015f;
 		// Energy items are priced in diamonds and all other items in coins.
-		if (!(item.category == "energy"))
+		if (item.category != "energy")
 		{
 			inGameCoinCostIcon.PlayAnim(Currencies.GetCurrencyKeyFromType(Currencies.Currency.Coins));
 		}
@@ -55,7 +55,7 @@ public class PurchaseScrollListItem : MonoBehaviour
 		}
 		// The currency icon sits 0.015 units left of the price text, which grows leftward, so its
 		// position follows the formatted width.
-		inGameCoinCostIcon.transform.localPosition = VectorUtility.SetX(inGameCoinCostIcon.transform.localPosition, inGameCoinCost.transform.localPosition.x - num - inGameCoinCost.GetWidth(thousandFormattedText));
+		inGameCoinCostIcon.transform.localPosition = VectorUtility.SetX(inGameCoinCostIcon.transform.localPosition, inGameCoinCost.transform.localPosition.x - iconSpacing - inGameCoinCost.GetWidth(costText));
 		name.Text = item.name;
 		description.Text = item.description;
 		saveLabel.Hide(true);
