@@ -177,11 +177,11 @@ public class MenuManager : MonoBehaviour
 		{
 			// Only the first splash element with a material has its texture unloaded; the loop
 			// stops there.
-			foreach (Transform obj in AppManager.Current.splashElements)
+			foreach (Transform splashElement in AppManager.Current.splashElements)
 			{
-				if (obj.renderer != null && obj.renderer.sharedMaterial != null)
+				if (splashElement.renderer != null && splashElement.renderer.sharedMaterial != null)
 				{
-					IglooAppManager.UnloadDynamicallyLoadedTextureForMaterial(obj.renderer.sharedMaterial);
+					IglooAppManager.UnloadDynamicallyLoadedTextureForMaterial(splashElement.renderer.sharedMaterial);
 					break;
 				}
 			}
@@ -408,7 +408,7 @@ public class MenuManager : MonoBehaviour
 		AnimateScale.Do(endPoint.gameObject, EZAnimation.ANIM_MODE.To, startScale, new EZAnimation.Interpolator(EZAnimation.linear), 0.1f, 0.2f, null, null);
 		yield return new WaitForSeconds(0.5f);
 		// Scale is reset by hand in case the tweens had not finished.
-		endPoint.transform.localScale = startScale;
+		endPoint.localScale = startScale;
 		yield return new WaitForEndOfFrame();
 		StartGame();
 	}
