@@ -43,7 +43,7 @@ public class ObjectPoolPrespawner : MonoBehaviour
 			{
 				for (int i=0; i < item.numberOfItemsToSpawn; i++)
 				{
-					GameObject go = InstantiateUtility.Instantiate(item.obj, true) as GameObject;
+					GameObject go = InstantiateUtility.Instantiate(item.obj, true);
 					// The gameObject isn't instantiated while we haven't waited for the end of frame! Could easily clutter the scene since we'll be spawning some 30-40 objects.
 					// Therefore we'll place the clutter offscreen.
 					go.transform.position = new Vector3(30, 0, 0);
