@@ -84,11 +84,8 @@ public class PowerupEffectManager : MonoBehaviour
 	{
 		spawnPosition.z = ZLayerManager.Current.GetZDepth(ZLayer.Game_BlockGrid);
 		
-		CrossBombEnergyBeam beamHorizontal;
-		CrossBombEnergyBeam beamVertical;
-		
-		beamHorizontal = InstantiateUtility.Instantiate<CrossBombEnergyBeam>(crossBombEnergyBeamPrefab, true);
-		beamVertical = InstantiateUtility.Instantiate<CrossBombEnergyBeam>(crossBombEnergyBeamPrefab, true);
+		CrossBombEnergyBeam beamHorizontal = InstantiateUtility.Instantiate<CrossBombEnergyBeam>(crossBombEnergyBeamPrefab, true);
+		CrossBombEnergyBeam beamVertical = InstantiateUtility.Instantiate<CrossBombEnergyBeam>(crossBombEnergyBeamPrefab, true);
 		
 		// Both beams come from one prefab. Turning one by 90 degrees about Z makes it
 		// perpendicular to the other, so together they form a cross.
@@ -116,7 +113,7 @@ public class PowerupEffectManager : MonoBehaviour
 	{
 		spawnPosition.z = ZLayerManager.Current.GetZDepth(ZLayer.Game_BlockGrid);
 		
-		WildguyEffect wildguyEffectRing = InstantiateUtility.Instantiate<WildguyEffect>(wildguyEffectPrefab, true);;
+		WildguyEffect wildguyEffectRing = InstantiateUtility.Instantiate<WildguyEffect>(wildguyEffectPrefab, true);
 		
 		wildguyEffectRing.transform.position = spawnPosition;
 			
