@@ -18,7 +18,7 @@ public class PlayerStats : IHashable
 	public PlayerStats(int score)
 	{
 		this.score = score;
-		this.week =  DateTimeExtensions.WeekNumber(DateTime.UtcNow);
+		this.week = DateTime.UtcNow.WeekNumber();
 		this.timestamp = DateTime.UtcNow;
 	}
 	
