@@ -49,10 +49,10 @@ public class ObjectPool : MonoBehaviour
 	 	return item;
 	}
 
-	public void Recycle(GameObject obj) 
+	public void Recycle(GameObject item) 
 	{
-		obj.SetActiveRecursively(false);
-		obj.transform.parent = gameObject.transform;	
-		pool.Enqueue(obj);
+		item.SetActiveRecursively(false);
+		item.transform.parent = gameObject.transform;	
+		pool.Enqueue(item);
 	}
 }
