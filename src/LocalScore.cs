@@ -40,9 +40,9 @@ public class LocalScore
 		return result;
 	}
 	
-	public static string FormatScore (float val)
+	public static string FormatScore (float value)
 	{
 		// Example: 3.456 formats as $3.46, always with two decimals after a dollar sign.
-		return "$" + string.Format ("{0:0.00}", val);
+		return "$" + string.Format ("{0:0.00}", value);
 	}
 }
