@@ -34,21 +34,15 @@ namespace BRIVIMEX.TextureTools
         /// </summary>
         public static Float2Color Add(ref Float2Color c1, ref float c2)
         {
-            Float2Color color;
-            color = new Float2Color(c1.R + c2, c1.G + c2);
-            return color;
+            return new Float2Color(c1.R + c2, c1.G + c2);
         }
         public static Float2Color Sub(ref Float2Color c1, ref float c2)
         {
-            Float2Color color;
-            color = new Float2Color(c1.R - c2, c1.G - c2);
-            return color;
+            return new Float2Color(c1.R - c2, c1.G - c2);
         }
         public static Float2Color Mul(ref Float2Color c1, ref float c2)
         {
-            Float2Color color;
-            color = new Float2Color(c1.R * c2, c1.G * c2);
-            return color;
+            return new Float2Color(c1.R * c2, c1.G * c2);
         }
         public override string ToString()
         {
@@ -221,21 +215,15 @@ namespace BRIVIMEX.TextureTools
 
         public static Float3Color Add(ref Float3Color c1, ref float c2)
         {
-            Float3Color color;
-            color = new Float3Color(c1.R + c2, c1.G + c2, c1.B + c2);
-            return color;
+            return new Float3Color(c1.R + c2, c1.G + c2, c1.B + c2);
         }
         public static Float3Color Sub(ref Float3Color c1, ref float c2)
         {
-            Float3Color color;
-            color = new Float3Color(c1.R - c2, c1.G - c2, c1.B - c2);
-            return color;
+            return new Float3Color(c1.R - c2, c1.G - c2, c1.B - c2);
         }
         public static Float3Color Mul(ref Float3Color c1, ref float c2)
         {
-            Float3Color color;
-            color = new Float3Color(c1.R * c2, c1.G * c2, c1.B * c2);
-            return color;
+            return new Float3Color(c1.R * c2, c1.G * c2, c1.B * c2);
         }
 
         /// <summary>
@@ -243,9 +231,7 @@ namespace BRIVIMEX.TextureTools
         /// </summary>
         public static Float3Color Mul(Float3Color c1, float c2)
         {
-            Float3Color color;
-            color = new Float3Color(c1.R * c2, c1.G * c2, c1.B * c2);
-            return color;
+            return new Float3Color(c1.R * c2, c1.G * c2, c1.B * c2);
         }
 
         /// <summary>
@@ -270,8 +256,8 @@ namespace BRIVIMEX.TextureTools
         {
             // Uses the X/Y/Z aliases, so this is the squared RGB distance: (1,0,0) to (0,1,0)
             // gives 2.
-            result = (float)((value1.X - value2.X) * (value1.X - value2.X) + 
-                (value1.Y - value2.Y) * (value1.Y - value2.Y) + (value1.Z - value2.Z) * (value1.Z - value2.Z));
+            result = (value1.X - value2.X) * (value1.X - value2.X) + 
+                (value1.Y - value2.Y) * (value1.Y - value2.Y) + (value1.Z - value2.Z) * (value1.Z - value2.Z);
         }
 
         public override string ToString()
@@ -543,24 +529,18 @@ namespace BRIVIMEX.TextureTools
         /// </summary>
         public static Float4Color Add(ref Float4Color c1, ref float c2)
         {
-            Float4Color color;
-            color = new Float4Color(c1.R + c2, c1.G + c2, c1.B + c2, c1.A + c2);
-            return color;
+            return new Float4Color(c1.R + c2, c1.G + c2, c1.B + c2, c1.A + c2);
         }
         public static Float4Color Sub(ref Float4Color c1, ref float c2)
         {
-            Float4Color color;
-            color = new Float4Color(c1.R - c2, c1.G - c2, c1.B - c2, c1.A - c2);
-            return color;
+            return new Float4Color(c1.R - c2, c1.G - c2, c1.B - c2, c1.A - c2);
         }
         /// <summary>
         /// Scales alpha too; multiplying by 0.5 halves transparency as well as the colour.
         /// </summary>
         public static Float4Color Mul(ref Float4Color c1, ref float c2)
         {
-            Float4Color color;
-            color = new Float4Color(c1.R * c2, c1.G * c2, c1.B * c2, c1.A * c2);
-            return color;
+            return new Float4Color(c1.R * c2, c1.G * c2, c1.B * c2, c1.A * c2);
         }
 
         public override string ToString()
