@@ -22,28 +22,22 @@ namespace BRIVIMEX.TextureTools
         /// </summary>
         public static Color UIntARGBColorToColor(UIntARGBColor input)
         {
-            Color color = new Color(ColorByteToFloat(input.R), ColorByteToFloat(input.G), ColorByteToFloat(input.B),
+            return new Color(ColorByteToFloat(input.R), ColorByteToFloat(input.G), ColorByteToFloat(input.B),
                 ColorByteToFloat(input.A));
-
-            return color;
         }
 
         public static Float4Color UIntARGBColorToFloat4Color(UIntARGBColor input)
         {
-            Float4Color color = new Float4Color(ColorByteToFloat(input.R), ColorByteToFloat(input.G),
+            return new Float4Color(ColorByteToFloat(input.R), ColorByteToFloat(input.G),
                 ColorByteToFloat(input.B),
                 ColorByteToFloat(input.A));
-
-            return color;
         }
 
         public static Double4Color UIntARGBColorToDouble4Color(UIntARGBColor input)
         {
-            Double4Color color = new Double4Color(ColorByteToDouble(input.R), ColorByteToDouble(input.G),
+            return new Double4Color(ColorByteToDouble(input.R), ColorByteToDouble(input.G),
                 ColorByteToDouble(input.B),
                 ColorByteToDouble(input.A));
-
-            return color;
         }
 
         /// <summary>
@@ -77,41 +71,35 @@ namespace BRIVIMEX.TextureTools
         {
             // This inverts UIntARGBColorToColor: a byte that passes through both methods comes
             // back unchanged (see ColorFloatToUint).
-            UIntARGBColor result = new UIntARGBColor
+            return new UIntARGBColor
             {
                 A = ColorFloatToUint(input.a), 
                 R = ColorFloatToUint(input.r),
                 G = ColorFloatToUint(input.g),
                 B = ColorFloatToUint(input.b),
             };
-
-            return result;
         }
 
         public static UIntARGBColor Float4ColorToUIntARGBColor(Float4Color input)
         {
-            UIntARGBColor result = new UIntARGBColor
+            return new UIntARGBColor
             {
                 A = ColorFloatToUint(input.A),
                 R = ColorFloatToUint(input.R),
                 G = ColorFloatToUint(input.G),
                 B = ColorFloatToUint(input.B),
             };
-
-            return result;
         }
 
         public static UIntARGBColor Double4ColorToUIntARGBColor(Double4Color input)
         {
-            UIntARGBColor result = new UIntARGBColor
+            return new UIntARGBColor
             {
                 A = ColorDoubleToUint(input.A),
                 R = ColorDoubleToUint(input.R),
                 G = ColorDoubleToUint(input.G),
                 B = ColorDoubleToUint(input.B),
             };
-
-            return result;
         }
 
         public static UIntARGBColor[] ColorArrayToUIntARGBColorArray(Color[] input)
@@ -253,14 +241,12 @@ namespace BRIVIMEX.TextureTools
         public static Color Float4ColorToColor(Float4Color c)
         {
             // Components are copied as they are, so values outside 0..1 carry over into the Color.
-            Color nc = new Color(c.R, c.G, c.B, c.A);
-            return nc;
+            return new Color(c.R, c.G, c.B, c.A);
         }
 
         public static Color Float4ColorToColor(ref Float4Color c)
         {
-            Color nc = new Color(c.R, c.G, c.B, c.A);
-            return nc;
+            return new Color(c.R, c.G, c.B, c.A);
         }
 
         /// <summary>
@@ -295,14 +281,12 @@ namespace BRIVIMEX.TextureTools
         {
             // Unity's r, g, b, a fields feed Float4Color's constructor in the same order, with no
             // scaling.
-            Float4Color nc = new Float4Color(c.r, c.g, c.b, c.a);
-            return nc;
+            return new Float4Color(c.r, c.g, c.b, c.a);
         }
 
         public static Float4Color ColorToFloat4Color(ref Color c)
         {
-            Float4Color nc = new Float4Color(c.r, c.g, c.b, c.a);
-            return nc;
+            return new Float4Color(c.r, c.g, c.b, c.a);
         }
         #endregion
     }
