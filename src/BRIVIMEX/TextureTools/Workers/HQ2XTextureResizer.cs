@@ -83,7 +83,7 @@ namespace BRIVIMEX.TextureTools.Workers
         {
             // Processes one source column per call. Progress is computed before x advances, so the
             // first call reports a negative value.
-            progress = (x) / (float)(origWidth);
+            progress = x / (float)origWidth;
             if ((x += 1) < origWidth)
             {
                 for (y = 0; y < origHeight; y++)

@@ -98,7 +98,7 @@ namespace BRIVIMEX.TextureTools.Workers
 			Func<int, float, float> kernel = tinfo.KernelFunction ?? TextureResizerKernels.DefaultKernel;
 			// The lookup cache is indexed by squared distance times precision, so no square root
 			// is taken per sample.
-			cache = TextureResizerKernels.CreateCache((Func<int, float, float>)kernel, cachePrecision, filterSize);
+			cache = TextureResizerKernels.CreateCache(kernel, cachePrecision, filterSize);
 			
 			// Rows are processed from the top down, one per Update call, and y is decremented
 			// before use.
@@ -150,7 +150,7 @@ namespace BRIVIMEX.TextureTools.Workers
             filterSize = tinfo.FilterSize;
 
             Func<int, float, float> kernel = tinfo.KernelFunction ?? TextureResizerKernels.DefaultKernel;
-            cache = TextureResizerKernels.CreateCache((Func<int, float, float>)kernel, cachePrecision, filterSize);
+            cache = TextureResizerKernels.CreateCache(kernel, cachePrecision, filterSize);
 
             y = tinfo.TargetHeight;
 

@@ -62,8 +62,8 @@ namespace BRIVIMEX.TextureTools.Workers
                     fc_object = workColors2[x + (y * output.width)];
 
                     // Start with x=vTexCoord0.xy
-                    ft0.X = (float)x / (float)output.width; ;//vTexCoord0.x; 
-                    ft0.Y = (float)y / (float)output.height; ;//vTexCoord0.y; 
+                    ft0.X = (float)x / (float)output.width;//vTexCoord0.x; 
+                    ft0.Y = (float)y / (float)output.height;//vTexCoord0.y; 
 
                     // Modifies vTexCoord0
                     ft0.ZW = ft0.XY - fc0.XY;

@@ -15,7 +15,7 @@ namespace BRIVIMEX.TextureTools.Workers
 			// source gives a mipmapped output.
 			if (tinfo.TargetWidth == -1) tinfo.TargetWidth = target.width;
 			if (tinfo.TargetHeight == -1) tinfo.TargetHeight = target.height;
-			output = new Texture2D(tinfo.TargetWidth, tinfo.TargetHeight, (info.ForceARGB ? TextureFormat.ARGB32 : target.format), (target.mipmapCount > 1) ? true : false);
+			output = new Texture2D(tinfo.TargetWidth, tinfo.TargetHeight, (info.ForceARGB ? TextureFormat.ARGB32 : target.format), target.mipmapCount > 1);
 			progress = 0.0f;
 		}
 	}

@@ -47,7 +47,7 @@ namespace BRIVIMEX.TextureTools.Workers
 			tinfo = info;
 			// The base Begin copies the source into an output of the same size, so workers can
 			// modify output in place.
-			output = new Texture2D(target.width, target.height, (info.ForceARGB ? TextureFormat.ARGB32 : target.format), (target.mipmapCount > 1) ? true : false);
+			output = new Texture2D(target.width, target.height, (info.ForceARGB ? TextureFormat.ARGB32 : target.format), target.mipmapCount > 1);
 			// The source must be readable for GetPixels to succeed.
 			output.SetPixels(target.GetPixels());
 			output.Apply();
