@@ -44,14 +44,14 @@ public class TTExample_RuntimePhotoFilter : MonoBehaviour {
 		GUI.DrawTexture(originalRect, this.loadedTexture);
 		
 		bool instaretro = false;
-		bool combat = false;
-		bool half = false;
+		bool sepia = false;
+		bool warm70s = false;
 		bool gray = false;
 		
 		if(this.currentWorker == null) {
 			instaretro = GUI.Button(new Rect(522, 40, 100, 20), "InstaRetro");
-			combat = GUI.Button(new Rect(632, 40, 100, 20), "Sepia");
-			half = GUI.Button(new Rect(742, 40, 100, 20), "Warm 70s");
+			sepia = GUI.Button(new Rect(632, 40, 100, 20), "Sepia");
+			warm70s = GUI.Button(new Rect(742, 40, 100, 20), "Warm 70s");
 			gray = GUI.Button(new Rect(852, 40, 100, 20), "Grayscale");
 		}
 		
@@ -62,12 +62,12 @@ public class TTExample_RuntimePhotoFilter : MonoBehaviour {
 			StartCoroutine("LoadImage");
 		}
 		
-		if(instaretro || combat || half || gray) {
+		if(instaretro || sepia || warm70s || gray) {
 			if(instaretro) {
 				this.currentWorker = new InstaRetroPhotoFilter();
-			} else if(combat) {
+			} else if(sepia) {
 				this.currentWorker = new SepiaPhotoFilter();
-			} else if(half) {
+			} else if(warm70s) {
 				this.currentWorker = new Warm70PhotoFilter();
 			} else {
 				this.currentWorker = new GrayscaleTextureWorker();
@@ -93,11 +93,11 @@ public class TTExample_RuntimePhotoFilter : MonoBehaviour {
 	}
 
 	void WorkerThread() {
-		bool rtn = false;
+		bool done = false;
 		// Spins until the worker reports it is done; the thread then exits, which WorkerUpdate
 		// detects.
-		while(!rtn) {
-			rtn = this.currentWorker.Update();
+		while(!done) {
+			done = this.currentWorker.Update();
 		}
 	}
 	
