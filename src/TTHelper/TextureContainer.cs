@@ -14,7 +14,7 @@ namespace TTHelper
         /// <summary>
         /// Textures stored in the container
         /// </summary>
-        private Dictionary<string, Texture> tList;
+        private Dictionary<string, Texture> textures;
 
         /// <summary>
         /// Creates a new texture container.
@@ -22,7 +22,7 @@ namespace TTHelper
         public TextureContainer()
         {
             // Names are dictionary keys, so each name maps to one texture.
-            tList = new Dictionary<string, Texture>();
+            textures = new Dictionary<string, Texture>();
         }
 
         /// <summary>
@@ -34,7 +34,7 @@ namespace TTHelper
         {
             // Dictionary.Add throws on a duplicate name and on a null name; it never replaces an
             // existing texture.
-            tList.Add(name, texture);
+            textures.Add(name, texture);
         }
         /// <summary>
         /// Get a texture from the Texture Container.
@@ -45,8 +45,8 @@ namespace TTHelper
         {
             // A missing name gives null instead of throwing; a null name still throws from
             // ContainsKey.
-            if (!tList.ContainsKey(name)) return null;
-            return tList[name];
+            if (!textures.ContainsKey(name)) return null;
+            return textures[name];
         }
     }
 
