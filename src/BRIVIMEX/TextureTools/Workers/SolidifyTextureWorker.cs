@@ -107,16 +107,16 @@ namespace BRIVIMEX.TextureTools.Workers
             bool grew = updatePos.Count > 0;
             while (updatePos.Count > 0)
             {
-                Float4Color CC = updateColor.Pop();
-                TVec4 cP = updatePos.Pop();
-                colorChunk[cP.X, cP.Y, cP.Z, cP.W] = CC;
-                colorChecked[cP.X, cP.Y, cP.Z, cP.W] = true;
-                chunkIsFilled[cP.X, cP.Y] = true;
-                chunkPixelsLeft[cP.X, cP.Y]--;
+                Float4Color fillColor = updateColor.Pop();
+                TVec4 fillPos = updatePos.Pop();
+                colorChunk[fillPos.X, fillPos.Y, fillPos.Z, fillPos.W] = fillColor;
+                colorChecked[fillPos.X, fillPos.Y, fillPos.Z, fillPos.W] = true;
+                chunkIsFilled[fillPos.X, fillPos.Y] = true;
+                chunkPixelsLeft[fillPos.X, fillPos.Y]--;
                 pixelsLeft--;
-                if (chunkPixelsLeft[cP.X, cP.Y] < 1)
+                if (chunkPixelsLeft[fillPos.X, fillPos.Y] < 1)
                 {
-                    chunkIsFull[cP.X, cP.Y] = true;
+                    chunkIsFull[fillPos.X, fillPos.Y] = true;
                 }
             }
 
@@ -224,7 +224,7 @@ namespace BRIVIMEX.TextureTools.Workers
         /// </summary>
         void SolidifyChunkCorners(int chunkX, int chunkY)
         {
-            int v = 0;
+            int filledNeighbours = 0;
             int i, j;
             int x, y;
             for (i = 0; i < 3; i++)
@@ -244,11 +244,11 @@ namespace BRIVIMEX.TextureTools.Workers
 
                     if (i == 1 && j == 1) continue;
 
-                    if (chunkIsFilled[x, y]) v++;
+                    if (chunkIsFilled[x, y]) filledNeighbours++;
                 }
             }
 
-            if (v == 0)
+            if (filledNeighbours == 0)
                 return;
 
             for (i = 0; i < CHUNK_SIZE; i++)
@@ -286,7 +286,7 @@ namespace BRIVIMEX.TextureTools.Workers
         /// </summary>
         void SolidifyPixel(int chunkX, int chunkY, int x, int y)
         {
-            int a = 0;
+            int neighbours = 0;
 
             float Ra = 0, Ga = 0, Ba = 0;
             int i, j;
@@ -343,26 +343,25 @@ namespace BRIVIMEX.TextureTools.Workers
 
                     var px = colorChunk[tx, ty, ptx, pty];
 
-                    a++;
+                    neighbours++;
                     Ra += px.R;
                     Ga += px.G;
                     Ba += px.B;
                 }
             }
 
-            if (a < 1)
+            if (neighbours < 1)
                 return;
 
-            Float4Color pC = new Float4Color(Ra / a, Ga / a, Ba / a, 0);
-            TVec4 pP;
-            pP = new TVec4();
-            pP.X = chunkX;
-            pP.Y = chunkY;
-            pP.Z = x;
-            pP.W = y;
+            Float4Color averageColor = new Float4Color(Ra / neighbours, Ga / neighbours, Ba / neighbours, 0);
+            TVec4 pixelPos = new TVec4();
+            pixelPos.X = chunkX;
+            pixelPos.Y = chunkY;
+            pixelPos.Z = x;
+            pixelPos.W = y;
 
-            updatePos.Push(pP);
-            updateColor.Push(pC);
+            updatePos.Push(pixelPos);
+            updateColor.Push(averageColor);
         }
     }
 }
