@@ -62,7 +62,7 @@ namespace BRIVIMEX.TextureTools.Workers
                     workB = (uint)(workColor.B * ((float)cWeights.B / 127));
                     // The uint sum cannot go negative; dividing by 3 and clamping to 255 keeps
                     // boosted channels inside one byte.
-                    workGray = (uint)(Math.Max(Math.Min((workR + workG + workB) / 3, 255), 0));
+                    workGray = Math.Max(Math.Min((workR + workG + workB) / 3, 255), 0);
                     workColor.R = workGray;
                     workColor.G = workGray;
                     workColor.B = workGray;
