@@ -9,7 +9,7 @@ namespace BRIVIMEX.TextureTools.Workers
 	{
 		float total;
 		float distanceY;
-		float val;
+		float weight;
 		float a;
 		float r;
 		float g;
@@ -244,11 +244,11 @@ namespace BRIVIMEX.TextureTools.Workers
 						color = sourcePixels[y2 + x1];
 						// values holds weights in the same y1/x1 order as the first loop, so i
 						// pairs each weight with its pixel.
-						val = values[i++] * total;
-						a += color.A * val;
-						r += color.R * val;
-						g += color.G * val;
-						b += color.B * val;
+						weight = values[i++] * total;
+						a += color.A * weight;
+						r += color.R * weight;
+						g += color.G * weight;
+						b += color.B * weight;
 						
 						x1++;
 					}
