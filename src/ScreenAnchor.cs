@@ -41,8 +41,8 @@ public class ScreenAnchor : MonoBehaviour
 			return;
 		}
 		Vector3 position = trans.position;
-		float num = IglooSceneManager.Current.GetScreenWorldWidth();
-		float num2 = IglooSceneManager.Current.GetScreenWorldHeight();
+		float screenWorldWidth = IglooSceneManager.Current.GetScreenWorldWidth();
+		float screenWorldHeight = IglooSceneManager.Current.GetScreenWorldHeight();
 		VirtualScreenType usedVirtualScreenType = IglooAppManager.GetUsedVirtualScreenType();
 		float virtualScreenWorldWidth = IglooSceneManager.Current.GetVirtualScreenWorldWidth(usedVirtualScreenType);
 		float virtualScreenWorldHeight = IglooSceneManager.Current.GetVirtualScreenWorldHeight(usedVirtualScreenType);
@@ -50,54 +50,54 @@ public class ScreenAnchor : MonoBehaviour
 		// nothing.
 		if (useActualScreenBorders)
 		{
-			virtualScreenWorldWidth = num;
-			virtualScreenWorldHeight = num2;
+			virtualScreenWorldWidth = screenWorldWidth;
+			virtualScreenWorldHeight = screenWorldHeight;
 		}
 		// The play area is the smaller of screen and virtual screen on each axis, e.g. screen
 		// width 12 and virtual width 10 anchors edges at x = -5 and 5.
-		if (num > virtualScreenWorldWidth)
+		if (screenWorldWidth > virtualScreenWorldWidth)
 		{
-			num = virtualScreenWorldWidth;
+			screenWorldWidth = virtualScreenWorldWidth;
 		}
-		if (num2 > virtualScreenWorldHeight)
+		if (screenWorldHeight > virtualScreenWorldHeight)
 		{
-			num2 = virtualScreenWorldHeight;
+			screenWorldHeight = virtualScreenWorldHeight;
 		}
 		// Only x and the chosen up axis are overwritten, so the remaining axis keeps its current
 		// value; the world origin is taken as the screen centre.
 		switch (screenAnchorPosition)
 		{
 		case ScreenAnchorPosition.UpperLeft:
-			position.x = (0f - num) / 2f;
+			position.x = (0f - screenWorldWidth) / 2f;
 			if (upDirection == ScreenAnchorUpDirection.Y)
 			{
-				position.y = num2 / 2f;
+				position.y = screenWorldHeight / 2f;
 			}
 			else
 			{
-				position.z = num2 / 2f;
+				position.z = screenWorldHeight / 2f;
 			}
 			break;
 		case ScreenAnchorPosition.UpperCenter:
 			if (upDirection == ScreenAnchorUpDirection.Y)
 			{
-				position.y = num2 / 2f;
+				position.y = screenWorldHeight / 2f;
 			}
 			else
 			{
-				position.z = num2 / 2f;
+				position.z = screenWorldHeight / 2f;
 			}
 			position.x = 0f;
 			break;
 		case ScreenAnchorPosition.UpperRight:
-			position.x = num / 2f;
+			position.x = screenWorldWidth / 2f;
 			if (upDirection == ScreenAnchorUpDirection.Y)
 			{
-				position.y = num2 / 2f;
+				position.y = screenWorldHeight / 2f;
 			}
 			else
 			{
-				position.z = num2 / 2f;
+				position.z = screenWorldHeight / 2f;
 			}
 			break;
 		case ScreenAnchorPosition.MiddleLeft:
@@ -109,7 +109,7 @@ public class ScreenAnchor : MonoBehaviour
 			{
 				position.z = 0f;
 			}
-			position.x = (0f - num) / 2f;
+			position.x = (0f - screenWorldWidth) / 2f;
 			break;
 		case ScreenAnchorPosition.MiddleCenter:
 			if (upDirection == ScreenAnchorUpDirection.Y)
@@ -131,40 +131,40 @@ public class ScreenAnchor : MonoBehaviour
 			{
 				position.z = 0f;
 			}
-			position.x = num / 2f;
+			position.x = screenWorldWidth / 2f;
 			break;
 		case ScreenAnchorPosition.BottomLeft:
 			if (upDirection == ScreenAnchorUpDirection.Y)
 			{
-				position.y = (0f - num2) / 2f;
+				position.y = (0f - screenWorldHeight) / 2f;
 			}
 			else
 			{
-				position.z = (0f - num2) / 2f;
+				position.z = (0f - screenWorldHeight) / 2f;
 			}
-			position.x = (0f - num) / 2f;
+			position.x = (0f - screenWorldWidth) / 2f;
 			break;
 		case ScreenAnchorPosition.BottomCenter:
 			if (upDirection == ScreenAnchorUpDirection.Y)
 			{
-				position.y = (0f - num2) / 2f;
+				position.y = (0f - screenWorldHeight) / 2f;
 			}
 			else
 			{
-				position.z = (0f - num2) / 2f;
+				position.z = (0f - screenWorldHeight) / 2f;
 			}
 			position.x = 0f;
 			break;
 		case ScreenAnchorPosition.BottomRight:
 			if (upDirection == ScreenAnchorUpDirection.Y)
 			{
-				position.y = (0f - num2) / 2f;
+				position.y = (0f - screenWorldHeight) / 2f;
 			}
 			else
 			{
-				position.z = (0f - num2) / 2f;
+				position.z = (0f - screenWorldHeight) / 2f;
 			}
-			position.x = num / 2f;
+			position.x = screenWorldWidth / 2f;
 			break;
 		}
 		trans.position = position;
