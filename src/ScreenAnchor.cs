@@ -29,7 +29,6 @@ public class ScreenAnchor : MonoBehaviour
 	public void AnchorTransform()
 	{
 		AnchorTransform(base.transform, anchorPosition, upDirection, useActualScreenBorders);
-		return;
 	}
 
 	public static void AnchorTransform(Transform trans, ScreenAnchorPosition screenAnchorPosition, ScreenAnchorUpDirection upDirection, bool useActualScreenBorders)
@@ -68,7 +67,7 @@ public class ScreenAnchor : MonoBehaviour
 		switch (screenAnchorPosition)
 		{
 		case ScreenAnchorPosition.UpperLeft:
-			position.x = (0f - screenWorldWidth) / 2f;
+			position.x = -screenWorldWidth / 2f;
 			if (upDirection == ScreenAnchorUpDirection.Y)
 			{
 				position.y = screenWorldHeight / 2f;
@@ -109,7 +108,7 @@ public class ScreenAnchor : MonoBehaviour
 			{
 				position.z = 0f;
 			}
-			position.x = (0f - screenWorldWidth) / 2f;
+			position.x = -screenWorldWidth / 2f;
 			break;
 		case ScreenAnchorPosition.MiddleCenter:
 			if (upDirection == ScreenAnchorUpDirection.Y)
@@ -136,38 +135,37 @@ public class ScreenAnchor : MonoBehaviour
 		case ScreenAnchorPosition.BottomLeft:
 			if (upDirection == ScreenAnchorUpDirection.Y)
 			{
-				position.y = (0f - screenWorldHeight) / 2f;
+				position.y = -screenWorldHeight / 2f;
 			}
 			else
 			{
-				position.z = (0f - screenWorldHeight) / 2f;
+				position.z = -screenWorldHeight / 2f;
 			}
-			position.x = (0f - screenWorldWidth) / 2f;
+			position.x = -screenWorldWidth / 2f;
 			break;
 		case ScreenAnchorPosition.BottomCenter:
 			if (upDirection == ScreenAnchorUpDirection.Y)
 			{
-				position.y = (0f - screenWorldHeight) / 2f;
+				position.y = -screenWorldHeight / 2f;
 			}
 			else
 			{
-				position.z = (0f - screenWorldHeight) / 2f;
+				position.z = -screenWorldHeight / 2f;
 			}
 			position.x = 0f;
 			break;
 		case ScreenAnchorPosition.BottomRight:
 			if (upDirection == ScreenAnchorUpDirection.Y)
 			{
-				position.y = (0f - screenWorldHeight) / 2f;
+				position.y = -screenWorldHeight / 2f;
 			}
 			else
 			{
-				position.z = (0f - screenWorldHeight) / 2f;
+				position.z = -screenWorldHeight / 2f;
 			}
 			position.x = screenWorldWidth / 2f;
 			break;
 		}
 		trans.position = position;
-		return;
 	}
 }
