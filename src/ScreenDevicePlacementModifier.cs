@@ -24,10 +24,9 @@ public class ScreenDevicePlacementModifier : MonoBehaviour
 	{
 		_transform = base.transform;
 		DeviceType usedDeviceType = IglooAppManager.GetUsedDeviceType();
-		DeviceModifier[] array = deviceModifiers;
 		// Only the first modifier whose family matches is applied; later duplicates for the same
 		// family are ignored.
-		foreach (DeviceModifier deviceModifier in array)
+		foreach (DeviceModifier deviceModifier in deviceModifiers)
 		{
 			if (GetDeviceFamilyNameFromDeviceType(usedDeviceType) == deviceModifier.deviceFamily.ToString())
 			{
@@ -37,7 +36,6 @@ public class ScreenDevicePlacementModifier : MonoBehaviour
 				break;
 			}
 		}
-		return;
 	}
 
 	private string GetDeviceFamilyNameFromDeviceType(DeviceType deviceType)
