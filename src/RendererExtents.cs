@@ -44,30 +44,30 @@ public class RendererExtents : BasicExtents
 		// (1.5,0.5,-0.5) and result (0,0,-0.5).
 		Vector3 minMarkPosition = referencePosition;
 
-		foreach (Transform wordButtonTransform in transformList) 
+		foreach (Transform itemTransform in transformList) 
 		{
-			Bounds wordObjectBounds = new Bounds(wordButtonTransform.position, Vector3.zero);
+			Bounds itemBounds = new Bounds(itemTransform.position, Vector3.zero);
 			
-			if (wordButtonTransform.renderer)
+			if (itemTransform.renderer)
 			{
-				wordObjectBounds = wordButtonTransform.renderer.bounds;
+				itemBounds = itemTransform.renderer.bounds;
 			}
 			
 			// Uses the pivot position plus the renderer's half-size, not the bounds center;
 			// without a renderer the extents are zero, so only the position counts.
-			if ((wordButtonTransform.position.x - wordObjectBounds.extents.x) < minMarkPosition.x) 
+			if ((itemTransform.position.x - itemBounds.extents.x) < minMarkPosition.x) 
 			{
-				minMarkPosition.x = (wordButtonTransform.position.x - wordObjectBounds.extents.x);
+				minMarkPosition.x = (itemTransform.position.x - itemBounds.extents.x);
 			}
 			
-			if ((wordButtonTransform.position.y - wordObjectBounds.extents.y) < minMarkPosition.y) 
+			if ((itemTransform.position.y - itemBounds.extents.y) < minMarkPosition.y) 
 			{
-				minMarkPosition.y = (wordButtonTransform.position.y - wordObjectBounds.extents.y);
+				minMarkPosition.y = (itemTransform.position.y - itemBounds.extents.y);
 			}
 			
-			if ((wordButtonTransform.position.z - wordObjectBounds.extents.z) < minMarkPosition.z) 
+			if ((itemTransform.position.z - itemBounds.extents.z) < minMarkPosition.z) 
 			{
-				minMarkPosition.z = (wordButtonTransform.position.z - wordObjectBounds.extents.z);
+				minMarkPosition.z = (itemTransform.position.z - itemBounds.extents.z);
 			}
 		}
 		return minMarkPosition;
@@ -78,28 +78,28 @@ public class RendererExtents : BasicExtents
 		// Mirror of the minimum: for the same example the result is (2.5,1.5,0.5).
 		Vector3 maxMarkPosition = referencePosition;
 
-		foreach (Transform wordButtonTransform in transformList) 
+		foreach (Transform itemTransform in transformList) 
 		{
-			Bounds wordObjectBounds = new Bounds(wordButtonTransform.position, Vector3.zero);
+			Bounds itemBounds = new Bounds(itemTransform.position, Vector3.zero);
 			
-			if (wordButtonTransform.renderer)
+			if (itemTransform.renderer)
 			{
-				wordObjectBounds = wordButtonTransform.renderer.bounds;
+				itemBounds = itemTransform.renderer.bounds;
 			}
 			
-			if ((wordButtonTransform.position.x + wordObjectBounds.extents.x) > maxMarkPosition.x) 
+			if ((itemTransform.position.x + itemBounds.extents.x) > maxMarkPosition.x) 
 			{
-				maxMarkPosition.x = (wordButtonTransform.position.x + wordObjectBounds.extents.x);
+				maxMarkPosition.x = (itemTransform.position.x + itemBounds.extents.x);
 			}
 			
-			if ((wordButtonTransform.position.y + wordObjectBounds.extents.y) > maxMarkPosition.y) 
+			if ((itemTransform.position.y + itemBounds.extents.y) > maxMarkPosition.y) 
 			{
-				maxMarkPosition.y = (wordButtonTransform.position.y + wordObjectBounds.extents.y);
+				maxMarkPosition.y = (itemTransform.position.y + itemBounds.extents.y);
 			}
 			
-			if ((wordButtonTransform.position.z + wordObjectBounds.extents.z) > maxMarkPosition.z) 
+			if ((itemTransform.position.z + itemBounds.extents.z) > maxMarkPosition.z) 
 			{
-				maxMarkPosition.z = (wordButtonTransform.position.z + wordObjectBounds.extents.z);
+				maxMarkPosition.z = (itemTransform.position.z + itemBounds.extents.z);
 			}
 		}
 		return maxMarkPosition;
