@@ -252,7 +252,7 @@ public static class Spline
 		case EasingType.Step:
 			return t < 1f ? 0f : 1f;
 		case EasingType.Sine:
-			return 1f - Mathf.Cos(t * 3.14159265f / 2f);
+			return 1f - Mathf.Cos(t * Mathf.PI / 2f);
 		case EasingType.Quadratic:
 			return t * t;
 		case EasingType.Cubic:
