@@ -166,7 +166,7 @@ public class SelectedBoostersBar : MonoBehaviour {
     public BoosterType[] GetSelectedBoosters() {
         List<BoosterType> selectedBoosters = new List<BoosterType>();
 
-        // Results come in slot order, which is the order TryToBadd replay uses in
+        // Results come in slot order, which is the order TryToSelectBooster replays them in
         // BringInCompleted.
         foreach (SelectedBoosterButton boosterButton in _boosterButtons) {
             if (!boosterButton.IsFree) {
