@@ -239,7 +239,7 @@ public class SettingsScreen : GameScreen {
      	 */
     public void TurnOtherNotificationOn() {
         // The toggle follows the server result; on error it shows off.
-        BribetiaManager.Current.PostSubscribedPushNotifications("other", (object obj) => {
+        BribetiaManager.Current.PostSubscribedPushNotifications("other", (object response) => {
                                   _settingsScrollListItem.notificationsOtherToggleButton.SetButtonState(true);
                               }, (BribetiaHTTPError error) => {
                                   _settingsScrollListItem.notificationsOtherToggleButton.SetButtonState(false);
