@@ -103,9 +103,7 @@ public class SelectBoostersScreen : GameScreen {
      	 * @return	The selected boosters.
      	 */
     public BoosterType[] GetSelectedBoosters() {
-        BoosterType[] boosterTypes = selectedBoostersBar.GetSelectedBoosters();
-
-        return boosterTypes;
+        return selectedBoostersBar.GetSelectedBoosters();
     }
 
 
