@@ -208,23 +208,23 @@ public class InboxMessageListItem : MonoBehaviour
 				{
 					// These values are recomputed per currency below; this first pass only covers
 					// the energy case, which ignores them.
-					int num = AppManager.Current.cutiesPlayerProfile.GetTotalDiamonds();
-					int num2 = (int)transaction;
+					int startAmount = AppManager.Current.cutiesPlayerProfile.GetTotalDiamonds();
+					int numberOfIcons = (int)transaction;
 					// Animation length grows with the amount, 0.1 s per unit: 30 diamonds take 3
 					// s.
-					float num3 = (float)num2 * 0.1f;
+					float incrementTotalTime = numberOfIcons * 0.1f;
 					switch (currency)
 					{
 					case Currencies.Currency.Diamonds:
-						num = AppManager.Current.cutiesPlayerProfile.GetTotalDiamonds();
-						num2 = (int)transaction;
-						num3 = (float)num2 * 0.1f;
+						startAmount = AppManager.Current.cutiesPlayerProfile.GetTotalDiamonds();
+						numberOfIcons = (int)transaction;
+						incrementTotalTime = numberOfIcons * 0.1f;
 						// The profile bar is pinned to the old total before the currency is added
 						// so the count-up animates from it; if adding fails the pin is released.
-						MenuManager.Current.profileBar.OverideProfileBar(AppManager.Current.cutiesPlayerProfile.GetTotalCoins(), AppManager.Current.cutiesPlayerProfile.GetTotalLevel(), num);
+						MenuManager.Current.profileBar.OverideProfileBar(AppManager.Current.cutiesPlayerProfile.GetTotalCoins(), AppManager.Current.cutiesPlayerProfile.GetTotalLevel(), startAmount);
 						if (AppManager.Current.cutiesPlayerProfile.TryToAddDiamonds((int)transaction))
 						{
-							MenuManager.Current.profileBar.OverrideAndIncrementCurrencyOverTime(Currencies.Currency.Diamonds, num, AppManager.Current.cutiesPlayerProfile.GetTotalDiamonds(), num2, giftTypeSprite.transform.position, 0.5f, num3);
+							MenuManager.Current.profileBar.OverrideAndIncrementCurrencyOverTime(Currencies.Currency.Diamonds, startAmount, AppManager.Current.cutiesPlayerProfile.GetTotalDiamonds(), numberOfIcons, giftTypeSprite.transform.position, 0.5f, incrementTotalTime);
 						}
 						else
 						{
@@ -232,15 +232,15 @@ public class InboxMessageListItem : MonoBehaviour
 						}
 						break;
 					case Currencies.Currency.Coins:
-						num = AppManager.Current.cutiesPlayerProfile.GetTotalCoins();
+						startAmount = AppManager.Current.cutiesPlayerProfile.GetTotalCoins();
 						// Coins animate in steps of 100, so 2500 coins give 25 steps over 2.5 s;
 						// under 100 coins gives zero steps.
-						num2 = (int)transaction / 100;
-						num3 = (float)num2 * 0.1f;
+						numberOfIcons = (int)transaction / 100;
+						incrementTotalTime = numberOfIcons * 0.1f;
 						MenuManager.Current.profileBar.OverideProfileBar(AppManager.Current.cutiesPlayerProfile.GetTotalCoins(), AppManager.Current.cutiesPlayerProfile.GetTotalLevel(), AppManager.Current.cutiesPlayerProfile.GetTotalDiamonds());
 						if (AppManager.Current.cutiesPlayerProfile.TryToAddCoins((int)transaction))
 						{
-							MenuManager.Current.profileBar.OverrideAndIncrementCurrencyOverTime(Currencies.Currency.Coins, num, AppManager.Current.cutiesPlayerProfile.GetTotalCoins(), num2, giftTypeSprite.transform.position, 0.5f, num3);
+							MenuManager.Current.profileBar.OverrideAndIncrementCurrencyOverTime(Currencies.Currency.Coins, startAmount, AppManager.Current.cutiesPlayerProfile.GetTotalCoins(), numberOfIcons, giftTypeSprite.transform.position, 0.5f, incrementTotalTime);
 						}
 						else
 						{
