@@ -132,21 +132,21 @@ public class InboxMessageListItem : MonoBehaviour
 		}
 	}
 
-	private void SetText(string s)
+	private void SetText(string text)
 	{
-		scoreText.Text = s.ToUpper();
+		scoreText.Text = text.ToUpper();
 	}
 
-	public bool HasCachedImage(string s)
+	public bool HasCachedImage(string userId)
 	{
-		return imageTile.HasCachedImage(s);
+		return imageTile.HasCachedImage(userId);
 	}
 
-	public void SetImage(string s)
+	public void SetImage(string userId)
 	{
-		if (imageTile.HasCachedImage(s))
+		if (imageTile.HasCachedImage(userId))
 		{
-			imageTile.UpdateTileWithImageFromCache(s);
+			imageTile.UpdateTileWithImageFromCache(userId);
 			return;
 		}
 		imageTile.RevertToFallbackImage();
