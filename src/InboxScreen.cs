@@ -163,10 +163,10 @@ public partial class InboxScreen : GameScreen
         {
             // Rows without a container are not in the scroll list but are still deactivated and
             // destroyed.
-            UIListItemContainer listItemContainter = listObj.GetComponent<UIListItemContainer>();
-            if (listItemContainter != null) 
+            UIListItemContainer listItemContainer = listObj.GetComponent<UIListItemContainer>();
+            if (listItemContainer != null) 
             {
-                inboxScrollList.RemoveItem(listItemContainter, false);
+                inboxScrollList.RemoveItem(listItemContainer, false);
             }
             listObj.gameObject.SetActiveRecursively(false);
             InstantiateUtility.Destroy(listObj.gameObject);
