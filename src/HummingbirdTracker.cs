@@ -37,9 +37,7 @@ public class HummingbirdTracker : MonoBehaviour {
     
     public string GenerateID()
     {
-        System.Guid guid = new System.Guid();
-        guid = System.Guid.NewGuid();
-        return guid.ToString();
+        return System.Guid.NewGuid().ToString();
     }
         
     public void TrackEvent(string ev, Hashtable payload)
