@@ -99,10 +99,10 @@ public class GameSettings {
 		finalHashtable.Add("superBlocksTiersProbabilities", superBlocksTierProbabilitiesAsHashtable);
 
 		Hashtable experienceConfigsAsHashtable = new Hashtable();
-		foreach(ExperienceConfig prob in experienceConfigs){
+		foreach(ExperienceConfig config in experienceConfigs){
 			// Key built from minLevel, so duplicate minLevel values throw here. Entry order is
 			// lost on round trip because Hashtable iteration order is unspecified.
-			experienceConfigsAsHashtable.Add("experienceConfig" + prob.minLevel, prob.Serialize());
+			experienceConfigsAsHashtable.Add("experienceConfig" + config.minLevel, config.Serialize());
 		}
 
 		finalHashtable.Add("experienceConfigs", experienceConfigsAsHashtable);
