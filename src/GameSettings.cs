@@ -368,12 +368,12 @@ public class GameSettings {
 			iapConfigs = l.ToArray();
 		}
 		if(ht.ContainsKey("inGameCoinItems") && ht["inGameCoinItems"].GetType() == typeof(ArrayList)){
-			ArrayList levelUpBonusesArrayList = (ArrayList)ht["inGameCoinItems"];
+			ArrayList inGameCoinItemsArrayList = (ArrayList)ht["inGameCoinItems"];
 			List<InGameCoinItem> l = new List<InGameCoinItem>();
-			foreach(Hashtable iapConfig in levelUpBonusesArrayList){
-				InGameCoinItem bonus = new InGameCoinItem();
-				bonus.Deserialize(iapConfig);
-				l.Add(bonus);
+			foreach(Hashtable itemHashtable in inGameCoinItemsArrayList){
+				InGameCoinItem item = new InGameCoinItem();
+				item.Deserialize(itemHashtable);
+				l.Add(item);
 			}
 			inGameCoinItems = l.ToArray();
 		}
