@@ -113,12 +113,12 @@ public class SuperBlocksTierProbability
 
 		// Probabilities are written as a table keyed by block type name, so two entries with the
 		// same type would throw on Add.
-		Hashtable superBlocksKt = new Hashtable();
+		Hashtable superBlocksHt = new Hashtable();
 		foreach (SuperBlockProbability probability in superBlocksProbability) {
-			superBlocksKt.Add(probability.blockType.ToString(), probability.Serialize());
+			superBlocksHt.Add(probability.blockType.ToString(), probability.Serialize());
 		}
 
-		hashtable.Add("superBlocksProbability", superBlocksKt);
+		hashtable.Add("superBlocksProbability", superBlocksHt);
 
 		return hashtable;
 	}
@@ -134,16 +134,16 @@ public class SuperBlocksTierProbability
 		}
 
 		if (ht.ContainsKey("superBlocksProbability")) {
-			Hashtable superBlocksKt = (Hashtable) ht ["superBlocksProbability"];
+			Hashtable superBlocksHt = (Hashtable) ht ["superBlocksProbability"];
 			List<SuperBlockProbability> listOfSuperBlocks = new List<SuperBlockProbability> ();
 
 			// The keys are ignored on read; each entry's own "blockType" field decides the type,
 			// and the resulting array order follows hashtable enumeration, not the original order.
-			IDictionaryEnumerator it = superBlocksKt.GetEnumerator ();
+			IDictionaryEnumerator it = superBlocksHt.GetEnumerator ();
 			while (it.MoveNext ()) {
 				SuperBlockProbability superBlock = new SuperBlockProbability ();
-				Hashtable superblock = (Hashtable)it.Value;
-				superBlock.Deserialize (superblock);
+				Hashtable superBlockHt = (Hashtable)it.Value;
+				superBlock.Deserialize (superBlockHt);
 
 				listOfSuperBlocks.Add (superBlock);
 			}
