@@ -311,7 +311,7 @@ public class GameScreensManager : MonoBehaviour {
     }
 
     private void AnimatePositionOut(GameScreen screen, bool invertDirection, Action animationCompleteCallback) {
-        Vector3 startPositon = this.activeScreenCenterPosition.position;
+        Vector3 startPosition = this.activeScreenCenterPosition.position;
         Vector3 endPosition = this.offScreenCenterPosition.position;
         if (invertDirection) {
             endPosition = this.moveInFromScreenCenterPosition.position;
@@ -319,13 +319,13 @@ public class GameScreensManager : MonoBehaviour {
 
         // Snaps to the start position and full scale first, so a screen left mid-scale from an
         // earlier transition animates correctly.
-        screen.transform.position = startPositon;
+        screen.transform.position = startPosition;
         screen.transform.localScale = Vector3.one;
 
         AnimatePosition.Do(
             screen.gameObject,
             EZAnimation.ANIM_MODE.FromTo,
-            startPositon,
+            startPosition,
             endPosition,
             EZAnimation.quarticIn,
             this._animationDuration,
@@ -344,19 +344,19 @@ public class GameScreensManager : MonoBehaviour {
     /// AnimatePositionOut.
     /// </summary>
     private void AnimatePositionIn(GameScreen screen, bool invertDirection, float delay, Action animationCompleteCallback) {
-        Vector3 startPositon = this.moveInFromScreenCenterPosition.position;
+        Vector3 startPosition = this.moveInFromScreenCenterPosition.position;
         Vector3 endPosition = this.activeScreenCenterPosition.position;
         if (invertDirection) {
-            startPositon = this.offScreenCenterPosition.position;
+            startPosition = this.offScreenCenterPosition.position;
         }
 
-        screen.transform.position = startPositon;
+        screen.transform.position = startPosition;
         screen.transform.localScale = Vector3.one;
 
         AnimatePosition.Do(
             screen.gameObject,
             EZAnimation.ANIM_MODE.FromTo,
-            startPositon,
+            startPosition,
             endPosition,
             EZAnimation.quarticOut,
             this._animationDuration,
