@@ -157,8 +157,8 @@ public class LeaderboardManager : MonoBehaviour
 		{
 			// The oldest queued score goes first and is removed only after success, so after a
 			// failure it stays at the head.
-			LeaderboardScore lScore = _unsyncedLeaderboardScores[0];
-			ReportScore (lScore.score, lScore.categoryId, delegate (LeaderboardResultType result) {
+			LeaderboardScore queuedScore = _unsyncedLeaderboardScores[0];
+			ReportScore (queuedScore.score, queuedScore.categoryId, delegate (LeaderboardResultType result) {
 				if (result == LeaderboardResultType.Success)
 				{
 					_unsyncedLeaderboardScores.RemoveAt(0);
@@ -230,9 +230,9 @@ public class LeaderboardManager : MonoBehaviour
 		{
 			SerializeItem wrapper = SerializeItem.Deserialize(serializedItems);
 			
-			foreach (SerializeItem s in wrapper.Items)
+			foreach (SerializeItem serializedScore in wrapper.Items)
 			{
-				LeaderboardScore score = LeaderboardScore.Deserialize(s);
+				LeaderboardScore score = LeaderboardScore.Deserialize(serializedScore);
 				_unsyncedLeaderboardScores.Add(score);
 			}
 		}
