@@ -176,7 +176,7 @@ public class LeaderboardManager : MonoBehaviour
 		}
 	}
 	
-	// Stores a leaderboard score in the array "_unsyncedLeaderboardsScores", handling duplicates, and saves the score locally.
+	// Stores a leaderboard score in the array "_unsyncedLeaderboardScores", handling duplicates, and saves the score locally.
 	private void StoreLeaderboardScoreForSyncingLater (float score, string categoryId)
 	{
 		// Without a non-blank player id nothing is queued, but the queue is still saved below.
@@ -204,7 +204,7 @@ public class LeaderboardManager : MonoBehaviour
 				}
 			}
 			
-			// If the localScore doesn't exist, create it and add it the _unsyncledLeaderboardScores
+			// If the localScore doesn't exist, create it and add it the _unsyncedLeaderboardScores
 			if (!updatedLocalScore)
 			{
 				// Only the id, category and score are set; date, rank and alias keep their
