@@ -159,17 +159,17 @@ public partial class InboxScreen : GameScreen
             messages.Clear();
         }
 
-        foreach (InboxMessageListItem listObj in _listItems)
+        foreach (InboxMessageListItem listItem in _listItems)
         {
             // Rows without a container are not in the scroll list but are still deactivated and
             // destroyed.
-            UIListItemContainer listItemContainer = listObj.GetComponent<UIListItemContainer>();
+            UIListItemContainer listItemContainer = listItem.GetComponent<UIListItemContainer>();
             if (listItemContainer != null) 
             {
                 inboxScrollList.RemoveItem(listItemContainer, false);
             }
-            listObj.gameObject.SetActiveRecursively(false);
-            InstantiateUtility.Destroy(listObj.gameObject);
+            listItem.gameObject.SetActiveRecursively(false);
+            InstantiateUtility.Destroy(listItem.gameObject);
         }
 
         _listItems.Clear();
