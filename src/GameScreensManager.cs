@@ -48,14 +48,14 @@ public class GameScreensManager : MonoBehaviour {
     /// Adds by reference equality, so registering the same screen twice keeps one entry.
     /// </summary>
     public void RegisterScreen(GameScreen gameScreen) {
-        bool haveAdded = false;
+        bool alreadyRegistered = false;
         foreach (GameScreen screen in this.registeredGameScreens) {
             if (gameScreen == screen) {
-                haveAdded = true;
+                alreadyRegistered = true;
                 break;
             }
         }
-        if (!haveAdded) {
+        if (!alreadyRegistered) {
             this.registeredGameScreens.Add(gameScreen);
         }
     }
