@@ -328,15 +328,11 @@ public partial class ColorBlock : MonoBehaviour
 
     private Vector3 GetUnitOncircle(float angleDegrees, float radius)
     {
-        float x = 0f;
-        float y = 0f;
-        float num = 0f;
         // Converts degrees to radians; 90 degrees with radius 2 gives about (0, 2, 0).
-        num = angleDegrees * 3.14159274f / 180f;
-        x = radius * Mathf.Cos(num);
-        y = radius * Mathf.Sin(num);
-        Vector2 vector = new Vector3(x, y, 0f);
-        return vector;
+        float angleRadians = angleDegrees * Mathf.PI / 180f;
+        float x = radius * Mathf.Cos(angleRadians);
+        float y = radius * Mathf.Sin(angleRadians);
+        return new Vector3(x, y, 0f);
     }
 
     public bool Destroyed
