@@ -239,11 +239,11 @@ public partial class ColorBlock : MonoBehaviour
     public void SelectedState()
     {
         this.ChangeSelectedSprite(true);
-        string text = this.blockColor.ToString();
+        string colorName = this.blockColor.ToString();
         // Only Regular blocks with a matching clip smile; for example, Blue plays "BlueHappy".
-        if (this.backgroundSprite.GetAnim(text + "Happy") != null && this.blockType == BlockType.Regular)
+        if (this.backgroundSprite.GetAnim(colorName + "Happy") != null && this.blockType == BlockType.Regular)
         {
-            this.backgroundSprite.PlayAnim(text + "Happy");
+            this.backgroundSprite.PlayAnim(colorName + "Happy");
         }
         this._selectionState = ColorBlock.SelectState.Selected;
         this.StartBlockShake();
@@ -397,7 +397,7 @@ public partial class ColorBlock : MonoBehaviour
 
     private void UpdateBlockSprite()
     {
-        string text = this.blockColor.ToString();
+        string animName = this.blockColor.ToString();
         // Stopped first because a power-up must not blink, and StartBlinking refuses a loop that
         // is already running.
         this.StopBlinking();
@@ -410,24 +410,24 @@ public partial class ColorBlock : MonoBehaviour
             {
                 // Name is the colour plus a suffix; a Red BombCircle, for example, looks for
                 // "RedBomb".
-                text = this.blockColor + "Bomb";
+                animName = this.blockColor + "Bomb";
                 this.glowSprite.PlayAnim("WhiteGlow");
             }
             else if (this.blockType == BlockType.BombPlus || this.blockType == BlockType.BombHorizontal || this.blockType == BlockType.BombVertical)
             {
-                text = this.blockColor + "Cross";
+                animName = this.blockColor + "Cross";
                 this.glowSprite.PlayAnim("WhiteGlow");
             }
             // This check is separate from the bomb chain above, so a bomb type passes through it
             // unchanged.
             if (this.blockType == BlockType.TimePowerup)
             {
-                text = this.blockColor.ToString() + "Clock";
+                animName = this.blockColor.ToString() + "Clock";
                 this.glowSprite.PlayAnim("WhiteGlow");
             }
             else if (this.blockType == BlockType.WildBomb)
             {
-                text = "WildGuy";
+                animName = "WildGuy";
                 // Forcing Wildcard here means ChangeBlockColor will refuse later colour changes
                 // for this block.
                 this.blockColor = BlockColor.Wildcard;
@@ -438,7 +438,7 @@ public partial class ColorBlock : MonoBehaviour
                 this.multiplierText.Text = this.multiplierBlockMultiplierAmount + "X";
                 this.multiplierText.Hide(false);
                 this.glowSprite.PlayAnim("WhiteGlow");
-                text = this.blockColor.ToString() + "MultiplierPowerup";
+                animName = this.blockColor.ToString() + "MultiplierPowerup";
             }
             else
             {
@@ -446,9 +446,9 @@ public partial class ColorBlock : MonoBehaviour
             }
             // The animation plays only if a clip with that name exists, so a missing name keeps
             // the current art.
-            if (this.backgroundSprite.GetAnim(text) != null)
+            if (this.backgroundSprite.GetAnim(animName) != null)
             {
-                this.backgroundSprite.PlayAnim(text);
+                this.backgroundSprite.PlayAnim(animName);
             }
             this.glowSprite.Hide(false);
         }
@@ -466,9 +466,9 @@ public partial class ColorBlock : MonoBehaviour
             white.g /= 2f;
             white.b /= 2f;
             this.backgroundSprite.Color = white;
-            if (this.backgroundSprite.GetAnim(text) != null)
+            if (this.backgroundSprite.GetAnim(animName) != null)
             {
-                this.backgroundSprite.PlayAnim(text);
+                this.backgroundSprite.PlayAnim(animName);
             }
             this.StartBlinking();
         }
@@ -500,13 +500,13 @@ public partial class ColorBlock : MonoBehaviour
         {
             if (makeHappy)
             {
-                string text = this.blockColor.ToString();
-                this.backgroundSprite.PlayAnim(text + "Happy");
+                string colorName = this.blockColor.ToString();
+                this.backgroundSprite.PlayAnim(colorName + "Happy");
             }
             else
             {
-                string text2 = this.blockColor.ToString();
-                this.backgroundSprite.PlayAnim(text2);
+                string colorName = this.blockColor.ToString();
+                this.backgroundSprite.PlayAnim(colorName);
             }
         }
     }
