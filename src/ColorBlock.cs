@@ -323,7 +323,6 @@ public partial class ColorBlock : MonoBehaviour
         {
             this.DestroyBlock();
         }
-        yield break;
     }
 
     private Vector3 GetUnitOncircle(float angleDegrees, float radius)
@@ -531,10 +530,8 @@ public partial class ColorBlock : MonoBehaviour
             // Casts a ray from the main camera through the screen point and returns true on the
             // first collider hit within 20 units.
             Ray ray = Camera.main.ScreenPointToRay(mousePosition);
-            BoxCollider[] array = this.blockColliders;
-            for (int i = 0; i < array.Length; i++)
+            foreach (BoxCollider boxCollider in this.blockColliders)
             {
-                BoxCollider boxCollider = array[i];
                 RaycastHit raycastHit;
                 if (boxCollider.Raycast(ray, out raycastHit, 20f))
                 {
