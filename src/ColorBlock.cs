@@ -548,10 +548,10 @@ public partial class ColorBlock : MonoBehaviour
         return ColorBlock.IsColorBlock(this.blockColor);
     }
 
-    public static bool IsColorBlock(BlockColor blockType)
+    public static bool IsColorBlock(BlockColor color)
     {
         // Only the six listed colours count; any other value, such as Wildcard or Transparent,
         // returns false.
-        return blockType == BlockColor.Blue || blockType == BlockColor.Brown || blockType == BlockColor.Green || blockType == BlockColor.Purple || blockType == BlockColor.Yellow || blockType == BlockColor.Orange;
+        return color == BlockColor.Blue || color == BlockColor.Brown || color == BlockColor.Green || color == BlockColor.Purple || color == BlockColor.Yellow || color == BlockColor.Orange;
     }
 }
