@@ -217,14 +217,7 @@ public partial class ColorBlock : MonoBehaviour
 
     public override string ToString()
     {
-        return string.Concat(new object[]
-		{
-			base.name,
-			", Color: ",
-			this.blockColor,
-			", Type: ",
-			this.blockType
-		});
+        return base.name + ", Color: " + this.blockColor + ", Type: " + this.blockType;
     }
 
     public void SelectedByBombState()
