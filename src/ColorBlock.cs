@@ -168,11 +168,11 @@ public partial class ColorBlock : MonoBehaviour
         {
             Vector3 endPosition = this._startBodyLocalPosition + new Vector3(0f, -0.035f, 0f);
             Vector3 endScale = new Vector3(1.05f, 0.9f, 1f);
-            AnimatePosition.Do(this.bodyObject, EZAnimation.ANIM_MODE.FromTo, this._startBodyLocalPosition, endPosition, new EZAnimation.Interpolator(EZAnimation.linear), 0.2f, 0f, null, null);
-            AnimateScale.Do(this.bodyObject, EZAnimation.ANIM_MODE.FromTo, this._startBodyLocalScale, endScale, new EZAnimation.Interpolator(EZAnimation.quadraticOutIn), 0.2f, 0f, null, null);
+            AnimatePosition.Do(this.bodyObject, EZAnimation.ANIM_MODE.FromTo, this._startBodyLocalPosition, endPosition, EZAnimation.linear, 0.2f, 0f, null, null);
+            AnimateScale.Do(this.bodyObject, EZAnimation.ANIM_MODE.FromTo, this._startBodyLocalScale, endScale, EZAnimation.quadraticOutIn, 0.2f, 0f, null, null);
             yield return new WaitForSeconds(0.2f);
-            AnimatePosition.Do(this.bodyObject, EZAnimation.ANIM_MODE.FromTo, endPosition, this._startBodyLocalPosition, new EZAnimation.Interpolator(EZAnimation.linear), 0.2f, 0f, null, null);
-            AnimateScale.Do(this.bodyObject, EZAnimation.ANIM_MODE.FromTo, endScale, this._startBodyLocalScale, new EZAnimation.Interpolator(EZAnimation.quadraticOutIn), 0.2f, 0f, null, null);
+            AnimatePosition.Do(this.bodyObject, EZAnimation.ANIM_MODE.FromTo, endPosition, this._startBodyLocalPosition, EZAnimation.linear, 0.2f, 0f, null, null);
+            AnimateScale.Do(this.bodyObject, EZAnimation.ANIM_MODE.FromTo, endScale, this._startBodyLocalScale, EZAnimation.quadraticOutIn, 0.2f, 0f, null, null);
             yield return new WaitForSeconds(0.2f);
         }
     }
@@ -300,7 +300,7 @@ public partial class ColorBlock : MonoBehaviour
         // In To mode the scale tweens from its current value to zero over timeout seconds,
         // starting after delay, and the completion callback destroys the block unless that has
         // already happened.
-        AnimateScale.Do(base.gameObject, EZAnimation.ANIM_MODE.To, Vector3.zero, new EZAnimation.Interpolator(EZAnimation.linear), timeout, delay, null, delegate(EZAnimation anim)
+        AnimateScale.Do(base.gameObject, EZAnimation.ANIM_MODE.To, Vector3.zero, EZAnimation.linear, timeout, delay, null, delegate(EZAnimation anim)
         {
             if (!this._destroyed)
             {
