@@ -292,13 +292,12 @@ public class AppManager : MonoBehaviour
 			return;
 		}
 		
-		// Monday start plus 7 days plus 15 hours lands on the following Monday at 15:00, despite
-		// the variable name.
-		DateTime sundayAtTwoThirtyPM = DateTimeExtensions.StartOfWeek(DateTime.Now, DayOfWeek.Monday);
-		sundayAtTwoThirtyPM = sundayAtTwoThirtyPM.AddDays(7);
-		sundayAtTwoThirtyPM = sundayAtTwoThirtyPM.AddHours(15);
+		// Monday start plus 7 days plus 15 hours lands on the following Monday at 15:00.
+		DateTime nextMondayAtThreePM = DateTimeExtensions.StartOfWeek(DateTime.Now, DayOfWeek.Monday);
+		nextMondayAtThreePM = nextMondayAtThreePM.AddDays(7);
+		nextMondayAtThreePM = nextMondayAtThreePM.AddHours(15);
 		
-		TimeSpan difference = sundayAtTwoThirtyPM - DateTime.Now;
+		TimeSpan difference = nextMondayAtThreePM - DateTime.Now;
 		int seconds = (int)difference.TotalSeconds;
 		
 		string text = LocalizationManager.Current.NOTIFICATION_NEW_WEEK_TEXT;
