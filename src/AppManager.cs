@@ -303,15 +303,15 @@ public class AppManager : MonoBehaviour
 		string text = LocalizationManager.Current.NOTIFICATION_NEW_WEEK_TEXT;
 		string button = LocalizationManager.Current.NOTIFICATION_NEW_WEEK_BUTTON_TEXT;
 		int badgeNumber = 1;
-		string fullEnergyNotificationSound = "Data/Raw/Ping.caf";
-		string fullEnergyNotificationId = string.Empty;
+		string notificationSound = "Data/Raw/Ping.caf";
+		string notificationId = string.Empty;
 		
-		int maxScheduleNotificationInSeconds = 54000; // Seconds for 15 hrs
+		int minScheduleNotificationInSeconds = 54000; // Seconds for 15 hrs
 		
 		// Skips scheduling when the target is 15 hours or less away.
-		if(seconds > maxScheduleNotificationInSeconds)
+		if(seconds > minScheduleNotificationInSeconds)
 		{
-			EtceteraTwoBinding.scheduleLocalNotification(seconds, text, button, badgeNumber, fullEnergyNotificationSound, fullEnergyNotificationId);
+			EtceteraTwoBinding.scheduleLocalNotification(seconds, text, button, badgeNumber, notificationSound, notificationId);
 		}
 	}
 	
