@@ -247,17 +247,17 @@ public class BlocksGrid : MonoBehaviour {
 					ColorBlock newBlock = CreateAndAddColorBlockToGrid(r, c, 0, colorBlockSpawnInfo[colorBlockSpawnIndex].blockColor, colorBlockSpawnInfo[colorBlockSpawnIndex].blockType, colorBlockSpawnInfo[colorBlockSpawnIndex].currentMultiplier, true);
 					// r + 1 is the row below on screen, which is already filled because the scan
 					// runs bottom up.
-					ColorBlock blockAbove = GetColorBlock(r + 1, c, 0);
+					ColorBlock blockBelow = GetColorBlock(r + 1, c, 0);
 					
-					if (blockAbove != null) {
+					if (blockBelow != null) {
 						
 						// New blocks in a column stack one BLOCK_HEIGHT apart so they fall as a
 						// column, and none starts below the fall-from height.
-						float yPosition = blockAbove.GetPositionY() + BLOCK_HEIGHT;
+						float yPosition = blockBelow.GetPositionY() + BLOCK_HEIGHT;
 						if (yPosition < topOfGridYPositionForNewBlocks) {
 							yPosition = topOfGridYPositionForNewBlocks;
 						}
-						newBlock.SetPosition(blockAbove.GetPositionX(), yPosition);
+						newBlock.SetPosition(blockBelow.GetPositionX(), yPosition);
 					} else {
 						// The bottom cell was empty, so the whole column was empty, and the first
 						// new block starts exactly at the fall-from height.
