@@ -76,9 +76,9 @@ public class BlocksGrid : MonoBehaviour {
 			for (int row = 0; row < ROWS; row++) {
 				for (int col = 0; col < COLUMNS; col++) {
 					// Take the block's color and type from the spawn info
-					BlockColor randomBlockColor = colorBlockSpawnInfo[colorBlockIndex].blockColor;
+					BlockColor blockColor = colorBlockSpawnInfo[colorBlockIndex].blockColor;
 					BlockType blockType = colorBlockSpawnInfo[colorBlockIndex].blockType;
-					CreateAndAddColorBlockToGrid(row, col, layer, randomBlockColor, blockType, colorBlockSpawnInfo[colorBlockIndex].currentMultiplier, true);
+					CreateAndAddColorBlockToGrid(row, col, layer, blockColor, blockType, colorBlockSpawnInfo[colorBlockIndex].currentMultiplier, true);
 					colorBlockIndex++;
 				}
 			}
