@@ -94,10 +94,10 @@ public class BlocksGrid : MonoBehaviour {
 	/// The cell must hold a block; the block is given the colour and then put back in its
 	/// unselected state.
 	/// </summary>
-	public void ChangeBlockType(int row, int col, int layer, BlockColor newBlockType) {
+	public void ChangeBlockColor(int row, int col, int layer, BlockColor newBlockColor) {
 		ColorBlock colorBlockToUpdate = GetColorBlock(row, col, layer);
 
-		colorBlockToUpdate.blockColor = newBlockType;
+		colorBlockToUpdate.blockColor = newBlockColor;
 		colorBlockToUpdate.UnselectedState();
 	}
 	
