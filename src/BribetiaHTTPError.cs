@@ -34,29 +34,29 @@ public struct BribetiaHTTPError {
 		}
 		
 		// This runs only when there was no exception, and it expects a response with a body.
-		object obj = MiniJSON.jsonDecode(request.response.Text);
+		object json = MiniJSON.jsonDecode(request.response.Text);
 		
-		if (obj != null && obj.GetType() == typeof(Hashtable) && ((Hashtable) obj).ContainsKey("error")) {
-			Hashtable Error = (Hashtable)(((Hashtable) obj)["error"]);
+		if (json != null && json.GetType() == typeof(Hashtable) && ((Hashtable) json).ContainsKey("error")) {
+			Hashtable errorTable = (Hashtable)(((Hashtable) json)["error"]);
 			string type = "Unknown";
 			// A 401 always means NotLoggedIn; VersionOutdated also needs a 403, while a Signature
 			// type is accepted with any status.
 			if (request.response.status == 401) {
 				type = "NotLoggedIn";
-			} else if (request.response.status == 403 && Error.ContainsKey("type") && Error["type"].ToString() == "VersionOutdated") {
+			} else if (request.response.status == 403 && errorTable.ContainsKey("type") && errorTable["type"].ToString() == "VersionOutdated") {
 				type = "VersionOutdated";
-			} else if (Error.ContainsKey("type") && Error["type"].ToString() == "Signature") {
+			} else if (errorTable.ContainsKey("type") && errorTable["type"].ToString() == "Signature") {
 				type = "Signature";
 			}
 			
 			string message = "Unknown error";
-	  		if(Error.ContainsKey("message")) {
+	  		if(errorTable.ContainsKey("message")) {
 				// A structured message is turned back into JSON text so that message is always a
 				// string.
-				if(Error["message"].GetType() == typeof(Hashtable)) {
-					message = ((Hashtable)Error["message"]).toJson();
+				if(errorTable["message"].GetType() == typeof(Hashtable)) {
+					message = ((Hashtable)errorTable["message"]).toJson();
 				} else {
-					message = Error["message"].ToString();
+					message = errorTable["message"].ToString();
 				}
 			}
 			return new BribetiaHTTPError(request, message, type);
