@@ -22,8 +22,8 @@ public class BribetiaLeaderboardObject : IHashable {
 			int.TryParse(ht["rank"].ToString(), out this.rank);
 		}
 		if (ht.ContainsKey("profile")) {
-			Hashtable ProfileHt = (Hashtable)ht["profile"];			
-			this.bribetiaProfile = BribetiaProfileObject.CreateFromHashtable(ProfileHt);
+			Hashtable profileHt = (Hashtable)ht["profile"];			
+			this.bribetiaProfile = BribetiaProfileObject.CreateFromHashtable(profileHt);
 		}
 	}
 	
@@ -41,16 +41,16 @@ public class BribetiaLeaderboardObject : IHashable {
 			return null;
 		}
 		
-		BribetiaLeaderboardObjects soList = new BribetiaLeaderboardObjects();
-		soList.scores = new List<BribetiaLeaderboardObject>();
+		BribetiaLeaderboardObjects leaderboard = new BribetiaLeaderboardObjects();
+		leaderboard.scores = new List<BribetiaLeaderboardObject>();
 		
 		foreach (Hashtable ht in list) {
 			BribetiaLeaderboardObject bribetiaScore = BribetiaLeaderboardObject.CreateScoreFromHashtable(ht);
-			soList.scores.Add(bribetiaScore);
+			leaderboard.scores.Add(bribetiaScore);
 		}
 		
-		soList.dataArrayList = list;
-		return soList;
+		leaderboard.dataArrayList = list;
+		return leaderboard;
 	}
 
 	public Hashtable GetHashtable() {
