@@ -9,8 +9,7 @@ public static class Blocks
 	{
 		if(Enum.IsDefined(typeof(BlockType),str) ) 
 		{
-			BlockType blockType = (BlockType)Enum.Parse(typeof(BlockType) , str );
-			return blockType;
+			return (BlockType)Enum.Parse(typeof(BlockType) , str );
 		}
 
 		return BlockType.Normal;
