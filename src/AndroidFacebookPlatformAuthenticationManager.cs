@@ -45,20 +45,20 @@ public class AndroidFacebookPlatformAuthenticationManager : IFacebookPlatformAut
 		
 		// Read and write permissions go together in one single-sign-on request, read permissions
 		// first.
-		System.Collections.Generic.List<string> newStringList = new System.Collections.Generic.List<string>();
+		System.Collections.Generic.List<string> permissions = new System.Collections.Generic.List<string>();
 		foreach(string perm in readPermissions) {
-			newStringList.Add(perm);	
+			permissions.Add(perm);	
 		}
 		
 		foreach(string perm in writePermissions) {
-			newStringList.Add(perm);	
+			permissions.Add(perm);	
 		}
 		
-		foreach(string perm in newStringList) {
+		foreach(string perm in permissions) {
 			Debug.Log("permission: " + perm);	
 		}
         // The result arrives later through OnFacebookLogin or OnFacebookLoginFailed.
-        FacebookAndroid.loginWithSingleSignOn(newStringList.ToArray());
+        FacebookAndroid.loginWithSingleSignOn(permissions.ToArray());
     }
 	
 	public void Logout(Action successCallback, Action<string> failureCallback)
