@@ -18,16 +18,16 @@ public class CameraManager
 	{
 		Ray ray = camera.ScreenPointToRay(new Vector3(camera.pixelWidth / 2f, camera.pixelHeight / 2f, 0.0f)); 
 		
-		float divideDistance;
+		float hitDistance;
 		
 		foreach (var t in transformList) 
 		{
 			// Raycast fails for objects behind the camera, which stay put.
 			Plane plane = new Plane(ray.direction, t.position);
 			// Position game object in the center
-			if (plane.Raycast(ray, out divideDistance)) 
+			if (plane.Raycast(ray, out hitDistance)) 
 			{
-				t.position = ray.GetPoint(divideDistance);
+				t.position = ray.GetPoint(hitDistance);
 			}
 		}
 	}
