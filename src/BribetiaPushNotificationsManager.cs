@@ -60,7 +60,7 @@ public class BribetiaPushNotificationsManager : MonoBehaviour
 	{
 	}
 
-	public void UnregisterForRemovePushNotifications()
+	public void UnregisterForRemotePushNotifications()
 	{
 	}
 
