@@ -100,7 +100,7 @@ public partial class ColorBlock : MonoBehaviour
         }
     }
 
-    public ColorBlock.SelectState SelectionState
+    public SelectState SelectionState
     {
         get
         {
@@ -108,7 +108,7 @@ public partial class ColorBlock : MonoBehaviour
         }
     }
 
-    public ColorBlock.SelectState SelectionByBombState
+    public SelectState SelectionByBombState
     {
         get
         {
@@ -206,12 +206,12 @@ public partial class ColorBlock : MonoBehaviour
     public void UnselectedByBombState()
     {
         // Leaves the happy face and shake in place while the player selection still holds them.
-        if (this._selectionState != ColorBlock.SelectState.Selected)
+        if (this._selectionState != SelectState.Selected)
         {
             this.StopBlockShake();
             this.ChangeHappyFace(false);
         }
-        this._selectionByBombState = ColorBlock.SelectState.Unselected;
+        this._selectionByBombState = SelectState.Unselected;
         this.__DEBUG_SelState = "Normal";
     }
 
@@ -225,7 +225,7 @@ public partial class ColorBlock : MonoBehaviour
         // Leaves the selection outline hidden; only the face and shake mark a bomb selection.
         // Repeated calls are harmless because StartBlockShake ignores a running shake.
         this.ChangeHappyFace(true);
-        this._selectionByBombState = ColorBlock.SelectState.Selected;
+        this._selectionByBombState = SelectState.Selected;
         this.StartBlockShake();
     }
 
@@ -238,7 +238,7 @@ public partial class ColorBlock : MonoBehaviour
         {
             this.backgroundSprite.PlayAnim(colorName + "Happy");
         }
-        this._selectionState = ColorBlock.SelectState.Selected;
+        this._selectionState = SelectState.Selected;
         this.StartBlockShake();
         this.__DEBUG_SelState = "Selected";
     }
@@ -476,12 +476,12 @@ public partial class ColorBlock : MonoBehaviour
         this.ChangeSelectedSprite(false);
         // Mirrors UnselectedByBombState: the face and shake stay while a bomb selection holds
         // them.
-        if (this._selectionByBombState != ColorBlock.SelectState.Selected)
+        if (this._selectionByBombState != SelectState.Selected)
         {
             this.StopBlockShake();
             this.ChangeHappyFace(false);
         }
-        this._selectionState = ColorBlock.SelectState.Unselected;
+        this._selectionState = SelectState.Unselected;
         this.__DEBUG_SelState = "Normal";
     }
 
