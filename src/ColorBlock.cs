@@ -318,7 +318,7 @@ public partial class ColorBlock : MonoBehaviour
         }
     }
 
-    private Vector3 GetUnitOncircle(float angleDegrees, float radius)
+    private Vector3 GetPointOnCircle(float angleDegrees, float radius)
     {
         // Converts degrees to radians; 90 degrees with radius 2 gives about (0, 2, 0).
         float angleRadians = angleDegrees * Mathf.PI / 180f;
