@@ -50,11 +50,11 @@ public class CombatText : MonoBehaviour
 
 		_invisibleColor = textColor;
 		_invisibleColor.a = 0f;
-		FadeText.Do(_text, EZAnimation.ANIM_MODE.FromTo, _invisibleColor, _textColor, new EZAnimation.Interpolator(EZAnimation.linear), FADE_TIME, 0f, null, null);
+		FadeText.Do(_text, EZAnimation.ANIM_MODE.FromTo, _invisibleColor, _textColor, EZAnimation.linear, FADE_TIME, 0f, null, null);
 
 		Vector3 newPosition = transform.position;
 		newPosition.y += 0.25f;
-		AnimatePosition.Do(_text.gameObject, EZAnimation.ANIM_MODE.FromTo, newPosition, new EZAnimation.Interpolator(EZAnimation.linear), lifeTime, 0f, null, null);
+		AnimatePosition.Do(_text.gameObject, EZAnimation.ANIM_MODE.FromTo, newPosition, EZAnimation.linear, lifeTime, 0f, null, null);
 		
 		StartCoroutine(FadeOutAndDestroyCR(lifeTime));
 	}
@@ -67,7 +67,7 @@ public class CombatText : MonoBehaviour
 	{
 		yield return new WaitForSeconds(lifeTime - FADE_TIME);
 
-		FadeText.Do(_text, EZAnimation.ANIM_MODE.FromTo, _textColor, _invisibleColor, new EZAnimation.Interpolator(EZAnimation.linear), FADE_TIME, 0f, null, null);
+		FadeText.Do(_text, EZAnimation.ANIM_MODE.FromTo, _textColor, _invisibleColor, EZAnimation.linear, FADE_TIME, 0f, null, null);
 
 		yield return new WaitForSeconds(FADE_TIME);
 

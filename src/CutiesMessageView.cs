@@ -62,7 +62,7 @@ public class CutiesMessageView : MonoBehaviour
 
 		transform.position = new Vector3(0f, 0f, zIndex);
 
-		AnimateScale.Do(gameObject, EZAnimation.ANIM_MODE.To, Vector3.one, new EZAnimation.Interpolator(EZAnimation.spring), 0.3f, 0f, null, null);
+		AnimateScale.Do(gameObject, EZAnimation.ANIM_MODE.To, Vector3.one, EZAnimation.spring, 0.3f, 0f, null, null);
 		
 	}
 	

@@ -404,8 +404,8 @@ public class MenuManager : MonoBehaviour
 		// The button bounces at 80% of the flight so the pop matches the icon arriving.
 		yield return new WaitForSeconds(energyAnimationTime * 0.8f);
 		Vector3 startScale = endPoint.localScale;
-		AnimateScale.Do(endPoint.gameObject, EZAnimation.ANIM_MODE.To, startScale * 1.1f, new EZAnimation.Interpolator(EZAnimation.spring), 0.2f, 0f, null, null);
-		AnimateScale.Do(endPoint.gameObject, EZAnimation.ANIM_MODE.To, startScale, new EZAnimation.Interpolator(EZAnimation.linear), 0.1f, 0.2f, null, null);
+		AnimateScale.Do(endPoint.gameObject, EZAnimation.ANIM_MODE.To, startScale * 1.1f, EZAnimation.spring, 0.2f, 0f, null, null);
+		AnimateScale.Do(endPoint.gameObject, EZAnimation.ANIM_MODE.To, startScale, EZAnimation.linear, 0.1f, 0.2f, null, null);
 		yield return new WaitForSeconds(0.5f);
 		// Scale is reset by hand in case the tweens had not finished.
 		endPoint.localScale = startScale;

@@ -82,7 +82,7 @@ public class SelectedBoosterButton : MonoBehaviour {
         // The icon scales in with a spring over 0.2 seconds and is shown only when the animation
         // completes.
         AnimateScale.Do(buttonIcon.gameObject, EZAnimation.ANIM_MODE.By, Vector3.zero, Vector3.one,
-                        new EZAnimation.Interpolator(EZAnimation.spring), 0.2f, 0f, (EZAnimation anim) => {
+                        EZAnimation.spring, 0.2f, 0f, (EZAnimation anim) => {
                             buttonIcon.Hide(false);
                         }, null);
     }
