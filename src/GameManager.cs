@@ -774,8 +774,9 @@ public class GameManager : MonoBehaviour
 		// The extra blocks are collected without recursing, because the recursive call below
 		// handles the chains.
 		GetExtraBlocksToDestroyForPowerupBlocks (block, blockMatchingColor, extraBlocksToDestroy, false);
+		bool notYetDestroyed = !block.Destroyed && !block.Despawned;
 		
-		if(block.blockType == BlockType.TimePowerup && !block.Destroyed && !block.Despawned) {
+		if(block.blockType == BlockType.TimePowerup && notYetDestroyed) {
 			_currentMatchStat.amountOfClocks += 1;
 			
 			float extraTimeOnClockPowerup = GameSettingsManager.Current.GetActiveGameSettings().extraTimeOnClockPowerup;
@@ -790,7 +791,7 @@ public class GameManager : MonoBehaviour
 			ShowScoreCombatText("+" + extraTimeOnClockPowerupAsInt + " " + LocalizationManager.Current.COMBAT_TEXT_PLUS_SECONDS, block.transform.position, ColorBlockUtility.GetBlockColorAsRealColor (block.blockColor));
 		}
 		
-		if(block.blockType == BlockType.Multiplier2X && !block.Destroyed && !block.Despawned) {
+		if(block.blockType == BlockType.Multiplier2X && notYetDestroyed) {
 			// Add the score multiplier!
 			SoundManager.Current.Play(GameSounds.Multiplier);
 			// In single-move mode the multiplier only doubles this move, and MakeMatchAttemptCR
@@ -804,7 +805,7 @@ public class GameManager : MonoBehaviour
 			}
 		}
 		
-		if(!block.Destroyed && !block.Despawned) {
+		if(notYetDestroyed) {
 			if(destroyedBy == DestroyedBy.Powerup) {
 				blocksGrid.DespawnBlock(block, 0f);
 			}
